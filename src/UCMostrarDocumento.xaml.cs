@@ -1,0 +1,42 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Xml;
+
+namespace BelbeFen.UC
+{
+    /// <summary>
+    /// Interaction logic for UCMostrarDocumento.xaml
+    /// </summary>
+    public partial class UCMostrarDocumento : UserControl
+    {
+        public UCMostrarDocumento()
+        {
+            InitializeComponent();
+        }
+
+        public void CargarXML(string xml)
+        {
+           
+        }
+
+        public void SetXaml(string xamlString)
+        {
+            try
+            {
+                XmlDocument p = new XmlDocument();
+                p.LoadXml(xamlString);
+                vide.xmlDocument = p;
+            }
+            catch (Exception) { }
+        }
+
+        public void SetXml(XmlDocument doc)
+        {
+            try {
+                vide.xmlDocument = doc;
+            }
+            catch (Exception) { }
+        }
+    }
+}
