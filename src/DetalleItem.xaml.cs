@@ -1,6 +1,5 @@
 using Comun;
 using BelbeFen.Clases;
-using BelbeFen.Entidades;
 using BelbeFen.PuntoVenta.LogicaNegocio;
 using System;
 using System.Collections.Generic;

@@ -16,10 +16,10 @@ namespace BelbeFen.UC
     {
         DoubleAnimation da;
         DatosSesion datosSesion;
-        Microsoft.Windows.Controls.Ribbon.Ribbon rbPrincipal;
+        System.Windows.Controls.Ribbon.Ribbon rbPrincipal;
         public Usuario usuario;
 
-        public UCAutenticacion(DatosSesion datosSesion, Microsoft.Windows.Controls.Ribbon.Ribbon rbPrincipal)
+        public UCAutenticacion(DatosSesion datosSesion, System.Windows.Controls.Ribbon.Ribbon rbPrincipal)
         {
             InitializeComponent();
             this.datosSesion = datosSesion;

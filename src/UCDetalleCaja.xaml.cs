@@ -1,7 +1,6 @@
 using BelbeFen.Clases;
 using BelbeFen.PuntoVenta.Entidades;
 using BelbeFen.PuntoVenta.LogicaNegocio;
-using LogicaNegocios.PuntoVenta;
 using System;
 using System.Windows;
 using System.Windows.Controls;

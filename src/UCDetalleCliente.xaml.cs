@@ -1,6 +1,5 @@
 using Entidades;
 using BelbeFen.Clases;
-using BelbeFen.Entidades;
 using BelbeFen.PuntoVenta.Entidades;
 using BelbeFen.PuntoVenta.LogicaNegocio;
 using System;

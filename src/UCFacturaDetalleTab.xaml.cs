@@ -3,7 +3,6 @@ using BelbeFen.PuntoVenta.Entidades;
 using BelbeFen.PuntoVenta.LogicaNegocio;
 using System.Windows;
 using System.Windows.Controls;
-using BelbeFen.PuntoVenta.Negocio.Utilidades;
 using System.Windows.Controls.Primitives;
 
 

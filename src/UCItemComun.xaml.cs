@@ -1,7 +1,6 @@
 using BelbeFen.Clases;
 using BelbeFen.PuntoVenta.Entidades;
 using BelbeFen.PuntoVenta.LogicaNegocio;
-using BelbeFen.PuntoVenta.Negocio.Utilidades;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

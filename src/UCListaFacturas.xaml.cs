@@ -1,5 +1,4 @@
 using BelbeFen.Clases;
-using PuntoVenta.Clases;
 using BelbeFen.PuntoVenta.Entidades;
 using BelbeFen.PuntoVenta.LogicaNegocio;
 using LogicaNegocios;

@@ -1,10 +1,6 @@
-using Comun.Entidades;
-using Comun.Formateadores;
-using Comun.Reportes;
 using BelbeFen.Clases;
 using BelbeFen.PuntoVenta.Entidades;
 using BelbeFen.PuntoVenta.LogicaNegocio;
-using Microsoft.Reporting.WinForms;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,7 +103,7 @@ namespace BelbeFen.UC
             try
             {
                 CobroLogicaNegocio cobroLogicaNegocio = new CobroLogicaNegocio();
-                listaCobros = cobroLogicaNegocio.ConsultarConDetalla(new Cobro());
+                listaCobros = cobroLogicaNegocio.ConsultarConDetalle(new Cobro());
                 dgCobro.ItemsSource = listaCobros;
             }
             catch (Exception ex)

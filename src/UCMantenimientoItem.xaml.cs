@@ -14,7 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using BelbeFen.PuntoVenta.Entidades;
 using BelbeFen.Clases;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 #endregion
 namespace BelbeFen.UC

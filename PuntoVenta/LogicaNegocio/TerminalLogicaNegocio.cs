@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using BelbeFen.PuntoVenta.Entidades;
+
+namespace BelbeFen.PuntoVenta.LogicaNegocio
+{
+    /// <summary>
+    /// Terminales (puntos de venta). El numero (IdTerminal) lo asigna la base de datos.
+    /// </summary>
+    public class TerminalLogicaNegocio
+    {
+        /// <summary>
+        /// Obtiene la terminal que cumple el filtro (por IdTerminal), o null si no existe.
+        /// </summary>
+        public Terminal Obtener(Terminal filtro)
+        {
+            return AccesoDatos.Obtener(filtro);
+        }
+
+        /// <summary>
+        /// Obtiene todas las terminales.
+        /// </summary>
+        public List<Terminal> ObtenerTodos()
+        {
+            return AccesoDatos.ObtenerTodos<Terminal>();
+        }
+
+        /// <summary>
+        /// Consulta las terminales que cumplen el filtro (por ejemplo, solo las activas).
+        /// </summary>
+        public List<Terminal> Consultar(Terminal filtro)
+        {
+            return AccesoDatos.Consultar(filtro);
+        }
+
+        /// <summary>
+        /// Registra la terminal segun la accion: "01" insertar, "02" modificar, "03" eliminar.
+        /// </summary>
+        public void RegistrarTerminal(Terminal terminal, string accion)
+        {
+            switch (accion)
+            {
+                case "01": AccesoDatos.Insertar(terminal); break;
+                case "02": AccesoDatos.Modificar(terminal); break;
+                case "03": AccesoDatos.Eliminar(terminal); break;
+            }
+        }
+    }
+}
