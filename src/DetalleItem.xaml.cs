@@ -350,7 +350,7 @@ namespace BelbeFen.UC
 
         private void txtUtilidad_LostFocus(object sender, RoutedEventArgs e)
         {
-
+            itemLogicaNegocio.CalcularMonton(item);
         }
 
         private void txtUtilidad_KeyUp(object sender, KeyEventArgs e)

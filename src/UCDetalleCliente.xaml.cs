@@ -157,7 +157,7 @@ namespace BelbeFen.UC
 
                 cbDistrito.ItemsSource = distritoLN.Consultar(dis);
                 cbDistrito.DisplayMemberPath = "Nombre";
-                cbDistrito.SelectedValuePath = "IdDistrivo";
+                cbDistrito.SelectedValuePath = "IdDistrito";
             }
             catch (Exception ex)
             {

@@ -137,7 +137,7 @@ namespace BelbeFen.UC
                 DistritoLogicaNegocio LnDistrito = new DistritoLogicaNegocio();
                 cbDistrito.ItemsSource = LnDistrito.Consultar(new Distrito() { IdProvincia = idProvincia, IdCanton = idCanton });
                 cbDistrito.DisplayMemberPath = "Nombre";
-                cbDistrito.SelectedValuePath = "IdDistrivo";
+                cbDistrito.SelectedValuePath = "IdDistrito";
             }
             catch (Exception ex)
             {

@@ -522,6 +522,15 @@ namespace BelbeFen.UC
 
         private void txtUtilidad_LostFocus(object sender, RoutedEventArgs e)
         {
+            try
+            {
+                itemLogicaNegocio.CalcularPrecioSinImpuesto(item);
+                itemLogicaNegocio.CalcularPrecioConImpuesto(item);
+                itemLogicaNegocio.CalcularMonton(item);
+            }
+            catch (Exception ex)
+            {
+            }
         }
 
         private void txtUtilidad_KeyUp(object sender, KeyEventArgs e)

@@ -11,10 +11,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// <summary>
         /// Artículos que cumplen el filtro (cada valor no nulo es una condición). El nombre compara
         /// por el inicio del texto, porque la búsqueda corre mientras se escribe; un filtro vacío
-        /// trae todos.
+        /// trae todos, también con el código de barras o el nombre en blanco (una caja sin texto).
         /// </summary>
         public List<Item> ConsultarConDetalle(Item item)
         {
+            if (item.CodigoBarras == "")
+                item.CodigoBarras = null;
             return AccesoDatos.Consultar(item, "Nombre");
         }
 
