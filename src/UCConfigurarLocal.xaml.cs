@@ -98,7 +98,7 @@ namespace BelbeFen.UC
 
                 if (Local == null)
                 {
-                    local = new Local();
+                    Local = new Local();
                     local.EmiteFacturaElectronica = false;
                 }
             }
