@@ -225,6 +225,7 @@ namespace BelbeFen.UC
                     cobroMedioPago.Monto = fmp.Monto;
                     cobroMedioPago.NumeroCheque = fmp.NumeroCheque;
                     cobroMedioPago.Ultimos4Digitos = fmp.Ultimos4Digitos;
+                    cobroMedioPago.Comprobante = fmp.Comprobante;
                     cobro.listaCobroMedioPago.Add(cobroMedioPago);
                 }
 

@@ -263,6 +263,7 @@ CREATE TABLE IF NOT EXISTS CobroMedioPago (
   IdMedioPago VARCHAR(2),
   Monto DECIMAL(18,5),
   NumeroCheque VARCHAR(50),
+  Comprobante VARCHAR(50),
   Ultimos4Digitos VARCHAR(50)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
