@@ -136,6 +136,7 @@ namespace BelbeFen.UC
                     if (string.IsNullOrEmpty(r))
                     {
                         this.IsEnabled = false;
+                        break;
                     }
                     else
                     {
@@ -473,6 +474,7 @@ namespace BelbeFen.UC
                             facturaMedioPago.Monto = medioPago.Monto;
                             facturaMedioPago.NumeroCheque = medioPago.NumeroCheque;
                             facturaMedioPago.Ultimos4Digitos = medioPago.Ultimos4Digitos;
+                            facturaMedioPago.Comprobante = medioPago.Comprobante;
                             Factura.ListadoFacturaMedioPago.Add(facturaMedioPago);
 
                         }
@@ -846,7 +848,7 @@ namespace BelbeFen.UC
 
         private void UserControl_KeyUp(object sender, KeyEventArgs e)
         {
-            if (e.Key == System.Windows.Input.Key.F10)
+            if ((e.Key == Key.System ? e.SystemKey : e.Key) == System.Windows.Input.Key.F10)
             {
                 Pagar();
             }
@@ -953,6 +955,7 @@ namespace BelbeFen.UC
                                                       "Mensaje de Validación", MessageBoxButton.YesNo,
                                                       MessageBoxImage.Question) == MessageBoxResult.Yes)
                     {
+                        btnNuevoItem_Click(sender, e);
                     }
                 }
 

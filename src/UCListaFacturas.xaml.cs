@@ -114,12 +114,18 @@ namespace BelbeFen.UC
 
         private void dpFechaFin_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-
+            dpFechaInicio_SelectedDateChanged(sender, e);
         }
 
+        /// <summary>
+        /// Filtra la lista cargada por el rango de fechas (la fecha final incluye todo su día);
+        /// limpia los filtros de texto como estos se limpian entre sí.
+        /// </summary>
         private void dpFechaInicio_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-
+            txtFiltrar.Text = txtCliente.Text = "";
+            dgFacturas.ItemsSource = listaFactura?.Where(c => (dpFechaInicio.SelectedDate == null || c.FechaRegistro >= dpFechaInicio.SelectedDate)
+                && (dpFechaFin.SelectedDate == null || c.FechaRegistro < dpFechaFin.SelectedDate.Value.AddDays(1))).ToList();
         }
 
         private void miAnularFactura_Click(object sender, RoutedEventArgs e)

@@ -221,7 +221,8 @@ CREATE TABLE IF NOT EXISTS FacturaMedioPago (
   IdMedioPago VARCHAR(2),
   Monto DECIMAL(18,5),
   NumeroCheque VARCHAR(50),
-  Ultimos4Digitos VARCHAR(50)
+  Ultimos4Digitos VARCHAR(50),
+  Comprobante VARCHAR(50)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Cuentas por cobrar de las facturas a crédito

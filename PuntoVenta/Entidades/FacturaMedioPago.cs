@@ -11,5 +11,6 @@ namespace BelbeFen.PuntoVenta.Entidades
         public decimal? Monto { get; set; }
         public string NumeroCheque { get; set; }
         public string Ultimos4Digitos { get; set; }
+        public string Comprobante { get; set; }
     }
 }

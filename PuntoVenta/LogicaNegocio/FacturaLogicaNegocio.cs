@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using BelbeFen.PuntoVenta.Entidades;
 
 namespace BelbeFen.PuntoVenta.LogicaNegocio
@@ -13,7 +15,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// <summary>
         /// Registra la factura. "01": la guarda con el siguiente número, sus líneas y sus medios de
         /// pago, rebaja las existencias de la bodega 1 por cada línea de catálogo y, si es a crédito
-        /// ("02"), abre la cuenta por cobrar del cliente con saldo igual al total.
+        /// ("02"), abre la cuenta por cobrar del cliente con saldo igual al total; después imprime el
+        /// tiquete si imprimirTiquete está marcado.
         /// "07": la anula (Estado "03"), devuelve las existencias y cierra la cuenta por cobrar.
         /// Todo en una transacción.
         /// </summary>
@@ -41,6 +44,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         if (factura.ModoPago == "02")
                             AccesoDatos.Insertar(new CuentaPorCobrar { IdCliente = factura.IdCliente, IdFactura = factura.IdFactura, FechaRegistro = factura.FechaRegistro, Monto = factura.Total, Saldo = factura.Total });
                     });
+                    if (factura.imprimirTiquete)
+                        ImprimirFactura(factura, false);
                     break;
                 case "07":
                     AccesoDatos.EnTransaccion(() =>
@@ -70,11 +75,79 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         }
 
         /// <summary>
-        /// Imprime el tiquete de la factura con sus líneas; reimpresion marca una copia.
+        /// Imprime el tiquete de la factura con sus líneas, medios de pago y cliente; reimpresion lo
+        /// marca como copia. Usa los parámetros 2 (impresora: recurso compartido, dispositivo o
+        /// archivo), 4 ("1" corta el papel), 5 (saltos de línea al final), 6 (resolución de Hacienda),
+        /// 7 (mensaje final), 10 ("1" montos con impuesto incluido) y 11 ("1" papel de 58 mm, 32
+        /// columnas; si no, 76 mm, 42 columnas). Escribe los bytes tal cual (ESC/POS, página 1252).
         /// </summary>
         public void ImprimirFactura(Factura factura, bool reimpresion)
         {
-            throw new NotImplementedException("Issue 6: impresión del tiquete de la factura.");
+            string parametro(int id) => AccesoDatos.Obtener(new Parametro { IdParametro = id })?.Valor;
+            string impresora = parametro(2);
+            if (string.IsNullOrWhiteSpace(impresora))
+                throw new InvalidOperationException("No hay impresora configurada (parámetro 2).");
+            int ancho = parametro(11) == "1" ? 32 : 42;
+            bool montosIVI = parametro(10) == "1";
+            List<FacturaMedioPago> mediosPago = factura.ListadoFacturaMedioPago != null && factura.ListadoFacturaMedioPago.Count > 0 ? factura.ListadoFacturaMedioPago
+                : AccesoDatos.Consultar(new FacturaMedioPago { IdFactura = factura.IdFactura ?? -1 });
+
+            StringBuilder texto = new StringBuilder();
+            //Texto a la izquierda y monto a la derecha en el ancho del papel
+            void linea(string izquierda, string derecha = "")
+            {
+                izquierda = izquierda ?? "";
+                int espacio = Math.Max(ancho - derecha.Length, 0);
+                texto.Append(((izquierda.Length > espacio ? izquierda.Substring(0, espacio) : izquierda.PadRight(espacio)) + derecha).TrimEnd() + "\n");
+            }
+            string monto(decimal? valor) => (valor ?? 0).ToString("N2");
+            string separador = new string('-', ancho);
+
+            if (reimpresion)
+                linea("*** REIMPRESION ***");
+            linea(factura.TipoComprobanteElectronico == "01" ? "FACTURA ELECTRONICA" : "TIQUETE ELECTRONICO");
+            linea("Factura: " + factura.Numero, factura.FechaRegistro?.ToString("dd/MM/yyyy HH:mm") ?? "");
+            if (!string.IsNullOrWhiteSpace(factura.Cliente?.Nombre))
+                linea("Cliente: " + factura.Cliente.Nombre);
+            linea("Condicion: " + (factura.ModoPago == "02" ? "Credito" : "Contado"));
+            linea(separador);
+            foreach (FacturaItem item in factura.ListadoFacturaItem.OrderBy(x => x.NumeroLinea))
+            {
+                linea(item.Comentario ?? item.Item?.Nombre);
+                linea("  " + (item.Cantidad ?? 0).ToString("0.###") + " x " + monto(item.PrecioSinImpuesto * (montosIVI ? 1 + (item.ImpuestoPorcentaje ?? 0) / 100 : 1))
+                    + (item.DescuentoPorcentaje > 0 ? " -" + item.DescuentoPorcentaje.Value.ToString("0.##") + "%" : ""), monto(montosIVI ? item.Total : item.SubTotal));
+            }
+            linea(separador);
+            if (factura.DescuentoMonto > 0)
+                linea("Descuento", monto(factura.DescuentoMonto));
+            if (!montosIVI)
+            {
+                linea("Subtotal", monto(factura.SubTotal));
+                linea("Impuestos", monto(factura.TotalImpuestos));
+            }
+            linea(montosIVI ? "TOTAL IVI" : "TOTAL", monto(factura.Total));
+            foreach (FacturaMedioPago medioPago in mediosPago.Where(x => x.Monto > 0))
+            {
+                switch (medioPago.IdMedioPago)
+                {
+                    case "02": linea("Tarjeta ****" + medioPago.Ultimos4Digitos, monto(medioPago.Monto)); break;
+                    case "03": linea("Cheque " + medioPago.NumeroCheque, monto(medioPago.Monto)); break;
+                    case "04": linea("Transferencia " + medioPago.Comprobante, monto(medioPago.Monto)); break;
+                    default: linea("Efectivo", monto(medioPago.Monto)); break;
+                }
+            }
+            if (factura.Vuelto > 0)
+                linea("Vuelto", monto(factura.Vuelto));
+            foreach (string mensaje in new[] { parametro(6), parametro(7) }.Where(x => !string.IsNullOrWhiteSpace(x)))
+                texto.Append(mensaje + "\n");
+            int.TryParse(parametro(5), out int saltos);
+            texto.Append('\n', Math.Max(saltos, 0));
+
+            List<byte> bytes = new List<byte> { 0x1B, 0x40, 0x1B, 0x74, 16 };   //ESC @ inicia, ESC t 16 página 1252
+            bytes.AddRange(Encoding.GetEncoding("iso-8859-1").GetBytes(texto.ToString()));
+            if (parametro(4) == "1")
+                bytes.AddRange(new byte[] { 0x1D, 0x56, 0x01 });                 //GS V 1 corte parcial
+            File.WriteAllBytes(impresora, bytes.ToArray());
         }
 
         //Suma la cantidad (negativa para restar) a las existencias del ítem en la bodega 1; crea la fila si falta
