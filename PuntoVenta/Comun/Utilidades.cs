@@ -44,11 +44,11 @@ namespace Comun
         }
 
         /// <summary>
-        /// Indica si hay conexion con Hacienda.
+        /// Indica si hay conexion con Hacienda: si su servidor de recepcion (Configuracion) responde.
         /// </summary>
         public static bool HayConeccionInternet()
         {
-            throw new NotImplementedException("Issue 8: conexion con Hacienda.");
+            return BelbeFen.PuntoVenta.LogicaNegocio.ServicioHacienda.HayConexion();
         }
 
         private static string Descifrar(string texto, string frase)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using BelbeFen.PuntoVenta.Entidades;
 
 namespace BelbeFen.PuntoVenta.LogicaNegocio
@@ -9,11 +10,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
     public class ComprobanteElectronicoMensajeLogicaNegocio
     {
         /// <summary>
-        /// Respuestas que cumplen el filtro (por ejemplo IdComprobanteElectronico).
+        /// Respuestas que cumplen el filtro (por ejemplo IdComprobanteElectronico), la más reciente
+        /// primero (la que muestra la pantalla de comprobantes).
         /// </summary>
         public List<ComprobanteElectronicoMensaje> ConsultarConDetalle(ComprobanteElectronicoMensaje comprobanteElectronicoMensaje)
         {
-            return AccesoDatos.Consultar(comprobanteElectronicoMensaje);
+            return AccesoDatos.Consultar(comprobanteElectronicoMensaje).OrderByDescending(m => m.IdComprobanteElectronicoMensaje).ToList();
         }
 
         /// <summary>

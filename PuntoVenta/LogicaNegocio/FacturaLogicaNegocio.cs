@@ -40,6 +40,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         }
                         if (factura.ModoPago == "02")
                             AccesoDatos.Insertar(new CuentaPorCobrar { IdCliente = factura.IdCliente, IdFactura = factura.IdFactura, FechaRegistro = factura.FechaRegistro, Monto = factura.Total, Saldo = factura.Total });
+                        new ComprobanteElectronicoLogicaNegocio().Generar(factura, accion); //Comprobante electrónico pendiente
                     });
                     break;
                 case "07":
@@ -52,6 +53,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         foreach (FacturaItem linea in AccesoDatos.Consultar(new FacturaItem { IdFactura = factura.IdFactura }).Where(l => l.IdItem != null))
                             ActualizarExistencias(linea.IdItem.Value, linea.Cantidad ?? 0);
                         AccesoDatos.Ejecutar("UPDATE CuentaPorCobrar SET Saldo = 0 WHERE IdFactura = @IdFactura", new { factura.IdFactura });
+                        new ComprobanteElectronicoLogicaNegocio().Generar(factura, accion); //Nota de crédito que anula su comprobante
                     });
                     break;
             }

@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using LogicaNegocios;
 
 namespace BelbeFen.PuntoVenta.LogicaNegocio
 {
@@ -8,11 +10,25 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
     public static class Sincronizador
     {
         /// <summary>
-        /// Envia los comprobantes pendientes y consulta su estado en Hacienda (hilo de MainWindow).
+        /// Envia los comprobantes pendientes y consulta su estado en Hacienda (hilo de MainWindow),
+        /// una vuelta por minuto mientras el programa corre; un error se reintenta en la siguiente.
         /// </summary>
         public static void ConsultarComprobantesPendiente()
         {
-            throw new NotImplementedException("Issue 8: sincronizacion de comprobantes con Hacienda.");
+            while (true)
+            {
+                try
+                {
+                    UtilidadesLogicaNegocios utilidades = new UtilidadesLogicaNegocios();
+                    utilidades.EnviarFacturasPendientesHacienda();
+                    utilidades.ConsultarComprobantesPendiente();
+                }
+                catch (Exception)
+                {
+                    //Sin conexion, sin base de datos o con datos del ATV incorrectos: se intenta de nuevo en la siguiente vuelta
+                }
+                Thread.Sleep(TimeSpan.FromMinutes(1));
+            }
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace BelbeFen.PuntoVenta.LogicaNegocio
 {
     /// <summary>
@@ -15,7 +13,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// </summary>
         public void GetTokenHacienda(string usuarioATV, string contrasennaATV)
         {
-            throw new NotImplementedException("Issue 8: token de Hacienda (ATV).");
+            accessToken = ServicioHacienda.Token(usuarioATV, contrasennaATV) ?? "";
         }
     }
 }

@@ -1,6 +1,12 @@
 using System;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Net;
+using System.Net.Mail;
+using System.Text;
 using BelbeFen.PuntoVenta.Entidades;
 using BelbeFen.PuntoVenta.LogicaNegocio;
+using Comun;
 
 namespace LogicaNegocios
 {
@@ -18,27 +24,58 @@ namespace LogicaNegocios
         }
 
         /// <summary>
-        /// Envia por correo al cliente el comprobante aceptado y la respuesta de Hacienda.
+        /// Envia al correo del cliente de la factura el XML del comprobante y la respuesta de Hacienda,
+        /// por el servidor de correo que elige el parametro 12 ("1" CorreoMIRILIX, otro CorreoDRATATIA,
+        /// en Configuracion). Devuelve false si el cliente no tiene correo o el envio falla.
         /// </summary>
         public bool EnviarCorreo(ComprobanteElectronico comprobanteElectronico, ComprobanteElectronicoMensaje comprobanteElectronicoMensaje)
         {
-            throw new NotImplementedException("Issue 8: envio del comprobante por correo.");
+            string correo = AccesoDatos.Consultar<string>("SELECT c.CorreoElectronico FROM Factura f JOIN Cliente c ON c.IdCliente = f.IdCliente WHERE f.IdFactura = @IdEmitio",
+                new { comprobanteElectronico.IdEmitio }).FirstOrDefault();
+            if (string.IsNullOrWhiteSpace(correo))
+                return false;
+            string servidor = AccesoDatos.Obtener(new Parametro { IdParametro = 12 })?.Valor == "1" ? "CorreoMIRILIX." : "CorreoDRATATIA.";
+            NameValueCollection valores = Configuracion.Valores;
+            try
+            {
+                using (MailMessage mensaje = new MailMessage(valores[servidor + "Remitente"], correo.Trim(), "Comprobante electrónico " + comprobanteElectronico.Clave,
+                    "Adjunto encontrará el comprobante electrónico y la respuesta de Hacienda."))
+                using (SmtpClient smtp = new SmtpClient(valores[servidor + "Servidor"], int.Parse(valores[servidor + "Puerto"])))
+                {
+                    mensaje.Attachments.Add(Attachment.CreateAttachmentFromString(comprobanteElectronico.XML, comprobanteElectronico.Clave + ".xml", Encoding.UTF8, "application/xml"));
+                    if (!string.IsNullOrEmpty(comprobanteElectronicoMensaje?.RespuestaXML))
+                        mensaje.Attachments.Add(Attachment.CreateAttachmentFromString(comprobanteElectronicoMensaje.RespuestaXML, comprobanteElectronico.Clave + "_respuesta.xml", Encoding.UTF8, "application/xml"));
+                    //Con usuario, el servidor pide autenticacion y conexion segura
+                    if (!string.IsNullOrEmpty(valores[servidor + "Usuario"]))
+                    {
+                        smtp.Credentials = new NetworkCredential(valores[servidor + "Usuario"], valores[servidor + "Clave"]);
+                        smtp.EnableSsl = true;
+                    }
+                    smtp.Send(mensaje);
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>
-        /// Envia a Hacienda los comprobantes pendientes.
+        /// Envia a Hacienda los comprobantes pendientes (Estado "01").
         /// </summary>
         public void EnviarFacturasPendientesHacienda()
         {
-            throw new NotImplementedException("Issue 8: envio de comprobantes pendientes a Hacienda.");
+            new ComprobanteElectronicoLogicaNegocio().EnviarPendientes();
         }
 
         /// <summary>
-        /// Consulta en Hacienda el estado de los comprobantes pendientes.
+        /// Consulta en Hacienda el estado de los comprobantes enviados (Estado "02") y guarda cada
+        /// respuesta.
         /// </summary>
         public void ConsultarComprobantesPendiente()
         {
-            throw new NotImplementedException("Issue 8: consulta del estado de los comprobantes en Hacienda.");
+            new ComprobanteElectronicoLogicaNegocio().ConsultarPendientes();
         }
     }
 }
