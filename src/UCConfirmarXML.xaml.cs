@@ -144,6 +144,8 @@ namespace BelbeFen.UC
                             }
                         }
                     }
+                    parsed = new XmlDocument();
+                    parsed.LoadXml(filecontent);
                 }
             }
             catch (Exception ex)

@@ -33,11 +33,30 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
         /// <summary>
         /// Envía a Hacienda el mensaje del receptor ("1" aceptado, "2" aceptado parcial, "3" rechazado)
-        /// sobre el comprobante recibido de un proveedor, firmado con el emisor indicado.
+        /// sobre el comprobante recibido de un proveedor, firmado con el emisor indicado. Se guarda
+        /// como comprobante de tipo "05", "06" o "07" con IdEmitio = la clave del documento del
+        /// proveedor; su estado se consulta como el de los demás.
         /// </summary>
         public void HaciendaCRI_EnviarComprobanteElectronicoReceptor(DocumentoElectronico comprobante, string mensaje, int idEmisorFacturaElectronica)
         {
-            throw new NotImplementedException("Issue 9: confirmación (mensaje receptor) del XML de un proveedor.");
+            EmisorFacturaElectronica emisor = AccesoDatos.Obtener(new EmisorFacturaElectronica { IdEmisorFacturaElectronica = idEmisorFacturaElectronica });
+            int codigo = int.Parse(mensaje);
+            string tipo = "0" + (codigo + 4);
+            MensajeReceptor mensajeReceptor = new MensajeReceptor
+            {
+                Clave = comprobante.Clave,
+                NumeroCedulaEmisor = comprobante.Emisor.Identificacion.Numero,
+                FechaEmisionDoc = comprobante.FechaEmision,
+                Mensaje = codigo,
+                DetalleMensaje = new[] { "Aceptado", "Aceptado parcialmente", "Rechazado" }[codigo - 1],
+                MontoTotalImpuesto = comprobante.ResumenFactura.TotalImpuesto,
+                TotalFactura = comprobante.ResumenFactura.TotalComprobante,
+                NumeroCedulaReceptor = emisor.Identificacion.Replace("-", ""),
+                NumeroConsecutivoReceptor = Consecutivo(tipo, 1),
+            };
+            IdentificacionType receptor = new IdentificacionType { Tipo = emisor.TipoIdentificacion, Numero = mensajeReceptor.NumeroCedulaReceptor };
+            Enviar(new List<ComprobanteElectronico> { Guardar(comprobante.Clave, tipo, comprobante.Clave, mensajeReceptor.NumeroConsecutivoReceptor,
+                Firmar(mensajeReceptor, emisor), comprobante.Emisor.Identificacion, receptor) });
         }
 
         /// <summary>
