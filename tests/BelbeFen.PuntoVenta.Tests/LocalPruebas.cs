@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using BelbeFen.PuntoVenta.Entidades;
 using BelbeFen.PuntoVenta.LogicaNegocio;
@@ -9,7 +10,7 @@ namespace BelbeFen.PuntoVenta.Tests
     /// Configuración del local y del emisor (UCConfigurarLocal).
     /// </summary>
     [Collection("BaseDatos")]
-    public class LocalPruebas
+    public class LocalPruebas : IDisposable
     {
         private readonly LocalLogicaNegocio localNegocio = new LocalLogicaNegocio();
         private readonly EmisorFacturaElectronicaLogicaNegocio emisorNegocio = new EmisorFacturaElectronicaLogicaNegocio();
@@ -61,6 +62,12 @@ namespace BelbeFen.PuntoVenta.Tests
 
             Assert.Equivalent(local, localNegocio.Obtener(new Local { IdLocal = 1 }), true);
             Assert.Equivalent(emisor, emisorNegocio.Obtener(new EmisorFacturaElectronica { IdEmisorFacturaElectronica = 1 }), true);
+        }
+
+        //El local de prueba no emite comprobantes: las ventas de las demás pruebas no firman con su llave
+        public void Dispose()
+        {
+            AccesoDatos.Ejecutar("UPDATE Local SET EmiteFacturaElectronica = 0");
         }
 
         [Fact]
