@@ -34,7 +34,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                             linea.IdFactura = factura.IdFactura;
                             AccesoDatos.Insertar(linea);
                             if (linea.IdItem != null)
-                                ActualizarExistencias(linea.IdItem.Value, -(linea.Cantidad ?? 0));
+                                new BodegaInventarioLogicaNegocio().ActualizarExistencias(1, linea.IdItem.Value, -(linea.Cantidad ?? 0));
                         }
                         foreach (FacturaMedioPago medioPago in factura.ListadoFacturaMedioPago)
                         {
@@ -56,7 +56,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                             return;
                         factura.Estado = "03";
                         foreach (FacturaItem linea in AccesoDatos.Consultar(new FacturaItem { IdFactura = factura.IdFactura }).Where(l => l.IdItem != null))
-                            ActualizarExistencias(linea.IdItem.Value, linea.Cantidad ?? 0);
+                            new BodegaInventarioLogicaNegocio().ActualizarExistencias(1, linea.IdItem.Value, linea.Cantidad ?? 0);
                         AccesoDatos.Ejecutar("UPDATE CuentaPorCobrar SET Saldo = 0 WHERE IdFactura = @IdFactura", new { factura.IdFactura });
                         new ComprobanteElectronicoLogicaNegocio().Generar(factura, accion); //Nota de crédito que anula su comprobante
                     });
@@ -150,13 +150,6 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             if (parametro(4) == "1")
                 bytes.AddRange(new byte[] { 0x1D, 0x56, 0x01 });                 //GS V 1 corte parcial
             File.WriteAllBytes(impresora, bytes.ToArray());
-        }
-
-        //Suma la cantidad (negativa para restar) a las existencias del ítem en la bodega 1; crea la fila si falta
-        private static void ActualizarExistencias(int idItem, decimal cantidad)
-        {
-            AccesoDatos.Ejecutar("INSERT INTO BodegaInventario (IdBodega, IdItem, Existencias) VALUES (1, @idItem, @cantidad)"
-                + " ON DUPLICATE KEY UPDATE Existencias = COALESCE(Existencias, 0) + @cantidad", new { idItem, cantidad });
         }
     }
 }
