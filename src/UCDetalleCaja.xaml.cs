@@ -56,5 +56,39 @@ namespace BelbeFen.UC
                 ManejoExcepciones.ManejoExcepcion(ex);
             }
         }
+
+        /// <summary>
+        /// Abre una caja del usuario en la terminal escogida, con el monto (txtNumero_Copy) y las
+        /// observaciones (txtNumero_Copy1); su número queda en txtNumero.
+        /// </summary>
+        private void btnAbrirCaja_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                caja = new Caja { IdTerminal = (int?)cbTerminal.SelectedValue, MontoApertura = decimal.Parse(txtNumero_Copy.Text),
+                    Observaciones = txtNumero_Copy1.Text, Login = datosSesion.UsuarioSistema.Login };
+                new CajaLogicaNegocio().AbrirCaja(caja);
+                txtNumero.Text = caja.IdCaja.ToString();
+            }
+            catch (Exception ex)
+            {
+                ManejoExcepciones.ManejoExcepcion(ex);
+            }
+        }
+
+        /// <summary>
+        /// Cierra la caja cuyo número está en txtNumero; solo el usuario que la abrió la puede cerrar.
+        /// </summary>
+        private void btnCerrarCaja_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                new CajaLogicaNegocio().CerrarCaja(new Caja { IdCaja = int.Parse(txtNumero.Text) }, datosSesion.UsuarioSistema.Login);
+            }
+            catch (Exception ex)
+            {
+                ManejoExcepciones.ManejoExcepcion(ex);
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 
 namespace BelbeFen.PuntoVenta.Entidades
 {
@@ -7,7 +8,7 @@ namespace BelbeFen.PuntoVenta.Entidades
     /// Movimiento de inventario: TipoMovimiento "01" entrada, "02" salida; Motivo "01" ajuste,
     /// "02" compra, "03" traslado, "04" devolución.
     /// </summary>
-    public class MovimientoInventario
+    public class MovimientoInventario : EntidadBase, IDataErrorInfo
     {
         public int? IdMovimientoInventario { get; set; }
         public DateTime? FechaRegistro { get; set; }
@@ -17,5 +18,8 @@ namespace BelbeFen.PuntoVenta.Entidades
         public string Justificacion { get; set; }
 
         public List<MovimientoInventarioItem> listaMovimientoInventarioItems { get; set; }
+
+        string IDataErrorInfo.Error => null;
+        string IDataErrorInfo.this[string propiedad] => Validar(propiedad, "TipoMovimiento", "Motivo");
     }
 }

@@ -1,11 +1,12 @@
 using System;
+using System.ComponentModel;
 
 namespace BelbeFen.PuntoVenta.Entidades
 {
     /// <summary>
     /// Línea de un movimiento de inventario: la cantidad de un artículo en una bodega.
     /// </summary>
-    public class MovimientoInventarioItem : EntidadBase
+    public class MovimientoInventarioItem : EntidadBase, IDataErrorInfo
     {
         public int? IdMovimientoInventarioItem { get; set; }
         public int? IdMovimientoInventario { get; set; }
@@ -16,5 +17,8 @@ namespace BelbeFen.PuntoVenta.Entidades
         public DateTime? FechaVencimiento { get; set; }
 
         public Item Item { get; set; }
+
+        string IDataErrorInfo.Error => null;
+        string IDataErrorInfo.this[string propiedad] => Validar(propiedad, "IdBodega", "Cantidad");
     }
 }

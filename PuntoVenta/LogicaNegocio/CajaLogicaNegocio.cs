@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using BelbeFen.PuntoVenta.Entidades;
@@ -26,6 +27,37 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 caja.Usuario = usuarios.FirstOrDefault(u => u.Login == caja.Login);
             }
             return cajas;
+        }
+
+        /// <summary>
+        /// Abre la caja del usuario (Login) en la terminal escogida, con su monto y observaciones:
+        /// Estado "01" y la fecha de apertura de ahora.
+        /// </summary>
+        public void AbrirCaja(Caja caja)
+        {
+            if (caja.IdTerminal == null)
+                throw new ArgumentException("Tiene que seleccionar una terminal.");
+            caja.Estado = "01";
+            caja.FechaApertura = DateTime.Now;
+            AccesoDatos.Insertar(caja);
+        }
+
+        /// <summary>
+        /// Cierra la caja indicada por IdCaja: Estado "02" y la fecha de cierre de ahora. Solo la
+        /// puede cerrar el usuario que la abrió, y solo si sigue abierta.
+        /// </summary>
+        public void CerrarCaja(Caja caja, string login)
+        {
+            Caja guardada = AccesoDatos.Obtener(new Caja { IdCaja = caja.IdCaja });
+            if (guardada == null)
+                throw new ArgumentException("La caja indicada no existe.");
+            if (guardada.Login != login)
+                throw new InvalidOperationException("Solo el usuario que abrió la caja la puede cerrar.");
+            if (guardada.Estado != "01")
+                throw new InvalidOperationException("La caja ya está cerrada.");
+            guardada.Estado = "02";
+            guardada.FechaCierre = DateTime.Now;
+            AccesoDatos.Modificar(guardada);
         }
     }
 }
