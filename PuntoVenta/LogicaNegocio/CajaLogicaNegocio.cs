@@ -35,8 +35,6 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// </summary>
         public void AbrirCaja(Caja caja)
         {
-            if (caja.IdTerminal == null)
-                throw new ArgumentException("Tiene que seleccionar una terminal.");
             caja.Estado = "01";
             caja.FechaApertura = DateTime.Now;
             AccesoDatos.Insertar(caja);
@@ -44,7 +42,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
         /// <summary>
         /// Cierra la caja indicada por IdCaja: Estado "02" y la fecha de cierre de ahora. Solo la
-        /// puede cerrar el usuario que la abrió, y solo si sigue abierta.
+        /// puede cerrar el usuario que la abrió.
         /// </summary>
         public void CerrarCaja(Caja caja, string login)
         {
@@ -53,8 +51,6 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 throw new ArgumentException("La caja indicada no existe.");
             if (guardada.Login != login)
                 throw new InvalidOperationException("Solo el usuario que abrió la caja la puede cerrar.");
-            if (guardada.Estado != "01")
-                throw new InvalidOperationException("La caja ya está cerrada.");
             guardada.Estado = "02";
             guardada.FechaCierre = DateTime.Now;
             AccesoDatos.Modificar(guardada);

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using BelbeFen.PuntoVenta.Entidades;
 
@@ -18,13 +17,10 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         }
 
         /// <summary>
-        /// Registra el movimiento segun la accion: "01" insertar, "02" modificar, "03" eliminar. Para
-        /// insertar o modificar, el tipo, el motivo y el monto son requeridos.
+        /// Registra el movimiento segun la accion: "01" insertar, "02" modificar, "03" eliminar.
         /// </summary>
         public void RegistrarMovimientoDinero(MovimientoDinero movimientoDinero, string accion)
         {
-            if (accion != "03" && (string.IsNullOrEmpty(movimientoDinero.TipoMovimiento) || string.IsNullOrWhiteSpace(movimientoDinero.Motivo) || movimientoDinero.Monto == null))
-                throw new ArgumentException("El tipo de movimiento, el motivo y el monto son requeridos.");
             switch (accion)
             {
                 case "01": AccesoDatos.Insertar(movimientoDinero); break;

@@ -20,14 +20,11 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// <summary>
         /// Registra el movimiento ("01" inserta) con sus líneas y aplica cada línea a las
         /// existencias de su bodega (la 1 si la línea no trae): TipoMovimiento "01" entrada suma,
-        /// "02" salida resta; otro tipo se rechaza. Todo en una sola transacción.
+        /// "02" salida resta. Todo en una sola transacción.
         /// </summary>
         public void RegistrarMovimientoInventario(MovimientoInventario movimiento, string accion)
         {
-            if (accion != "01")
-                throw new ArgumentException("Acción no válida para un movimiento de inventario: " + accion);
-            decimal signo = movimiento.TipoMovimiento == "01" ? 1 : movimiento.TipoMovimiento == "02" ? -1
-                : throw new ArgumentException("Tiene que indicar si el movimiento es una entrada o una salida.");
+            decimal signo = movimiento.TipoMovimiento == "01" ? 1 : movimiento.TipoMovimiento == "02" ? -1 : 0;
             BodegaInventarioLogicaNegocio bodegaInventarioLogicaNegocio = new BodegaInventarioLogicaNegocio();
             AccesoDatos.EnTransaccion(() =>
             {

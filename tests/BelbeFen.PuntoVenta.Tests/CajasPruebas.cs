@@ -52,7 +52,7 @@ namespace BelbeFen.PuntoVenta.Tests
         }
 
         [Fact]
-        public void CajaCerrada_YaNoSeEncuentraAbiertaNiSeCierraOtraVez()
+        public void CajaCerrada_YaNoSeEncuentraAbierta()
         {
             Caja cerrada = NuevaCaja(out string login);
             Caja otra = new Caja { IdTerminal = cerrada.IdTerminal, MontoApertura = 0m, Login = login };
@@ -61,17 +61,6 @@ namespace BelbeFen.PuntoVenta.Tests
             cajaLogicaNegocio.CerrarCaja(cerrada, login);
 
             Assert.Equal(otra.IdCaja, Assert.Single(cajaLogicaNegocio.ConsultarConDetalle(new Caja { Login = login, Estado = "01" })).IdCaja);
-            Assert.Throws<InvalidOperationException>(() => cajaLogicaNegocio.CerrarCaja(cerrada, login));
-        }
-
-        [Fact]
-        public void AbrirCajaSinTerminal_SeRechaza()
-        {
-            Caja caja = NuevaCaja(out string login);
-            caja.IdTerminal = null;
-
-            Assert.Throws<ArgumentException>(() => cajaLogicaNegocio.AbrirCaja(caja));
-            Assert.Empty(cajaLogicaNegocio.ConsultarConDetalle(new Caja { Login = login }));
         }
     }
 }

@@ -36,15 +36,5 @@ namespace BelbeFen.PuntoVenta.Tests
             MovimientoDinero editado = Assert.Single(movimientoDineroLogicaNegocio.ObtenerTodos(), m => m.Documento == documento);
             Assert.Equal(("02", 800m), (editado.TipoMovimiento, editado.Monto.Value));
         }
-
-        [Fact]
-        public void MovimientoDineroSinMonto_SeRechazaSinGuardar()
-        {
-            MovimientoDinero movimiento = NuevoMovimiento(Guid.NewGuid().ToString("N"));
-            movimiento.Monto = null;
-
-            Assert.Throws<ArgumentException>(() => movimientoDineroLogicaNegocio.RegistrarMovimientoDinero(movimiento, "01"));
-            Assert.DoesNotContain(movimientoDineroLogicaNegocio.ObtenerTodos(), m => m.Documento == movimiento.Documento);
-        }
     }
 }

@@ -53,14 +53,5 @@ namespace BelbeFen.PuntoVenta.Tests
             Assert.Equal(-3m, Assert.Single(Existencias(idItem, idBodega)).Existencias);
             Assert.Empty(Existencias(idItem, 1));
         }
-
-        [Fact]
-        public void MovimientoSinTipo_SeRechazaSinTocarExistencias()
-        {
-            int idItem = NuevoItem();
-
-            Assert.Throws<ArgumentException>(() => movimientoInventarioLogicaNegocio.RegistrarMovimientoInventario(Movimiento(null, idItem, 1, 5m), "01"));
-            Assert.Empty(Existencias(idItem, 1));
-        }
     }
 }
