@@ -96,7 +96,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     CorreoElectronico = cliente.CorreoElectronico,
                 };
             documento.CondicionVenta = factura.ModoPago == "02" ? CondicionVentaTipo.Item02 : CondicionVentaTipo.Item01;
-            documento.MedioPago = AccesoDatos.Consultar(new FacturaMedioPago { IdFactura = factura.IdFactura }).Select(m => m.IdMedioPago).Where(m => m != null).Distinct().ToList();
+            documento.MedioPago = AccesoDatos.Consultar(new FacturaMedioPago { IdFactura = factura.IdFactura }).Where(m => m.Monto > 0).Select(m => m.IdMedioPago).Where(m => m != null).Distinct().ToList();
             documento.DetalleServicio = AccesoDatos.Consultar(new FacturaItem { IdFactura = factura.IdFactura }).OrderBy(l => l.NumeroLinea).Select((l, i) => Linea(l, i + 1)).ToList();
             documento.ResumenFactura = Resumen(documento.DetalleServicio);
             if (original != null)
