@@ -12,12 +12,9 @@ namespace BelbeFen.UC
     /// </summary>
     public partial class UCListaCaja : UserControl
     {
-        private DatosSesion datosSesion;
-
         public UCListaCaja(DatosSesion datosSesion)
         {
             InitializeComponent();
-            this.datosSesion = datosSesion;
             UCDetalleCaja detalleCaja = new UCDetalleCaja(datosSesion);
             //La lista se recarga despues de abrir o cerrar una caja
             detalleCaja.btnAbrirCaja.Click += (s, e) => CargarDataGrid();

@@ -9,7 +9,7 @@ namespace Comun
     /// HaciendaUrlRecepcion y, para cada servidor de correo del parámetro 12 (CorreoMIRILIX,
     /// CorreoDRATATIA), .Servidor, .Puerto, .Usuario, .Clave y .Remitente.
     /// </summary>
-    public static class Configuracion
+    internal static class Configuracion
     {
         public static NameValueCollection Valores { get; } = new NameValueCollection(ConfigurationManager.AppSettings);
     }

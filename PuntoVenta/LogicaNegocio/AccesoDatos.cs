@@ -13,7 +13,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
     /// Acceso a la base de datos. Las tablas llevan el nombre de la entidad y las columnas el de sus
     /// propiedades; las propiedades que no son columnas (detalles, listas) se pasan por alto.
     /// </summary>
-    public static class AccesoDatos
+    internal static class AccesoDatos
     {
         private const string ArchivoConexion = @"C:\MIRILIX_System\Conexion.mirilix";
         private static string cadenaConexion;
@@ -90,7 +90,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             foreach (PropertyInfo propiedad in Propiedades(typeof(T)))
             {
                 object valor = propiedad.GetValue(filtro);
-                if (valor == null || (propiedad.PropertyType.IsValueType && valor.Equals(Activator.CreateInstance(propiedad.PropertyType))))
+                if (valor == null)
                     continue;
                 condiciones.Add(camposPrefijo.Contains(propiedad.Name)
                     ? propiedad.Name + " LIKE CONCAT(@" + propiedad.Name + ", '%')"
@@ -131,7 +131,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             int id = Usar(c => c.ExecuteScalar<int>(sql, Parametros(entidad, propiedades), transaccionActual));
             if (llave != null && !propiedades.Contains(llave))
                 llave.SetValue(entidad, id);
-            return llave != null && propiedades.Contains(llave) ? Convert.ToInt32(llave.GetValue(entidad)) : id;
+            return llave == null ? id : Convert.ToInt32(llave.GetValue(entidad));
         }
 
         /// <summary>
@@ -145,6 +145,19 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 + " WHERE " + llave.Name + " = @" + llave.Name;
             propiedades.Add(llave);
             Ejecutar(sql, Parametros(entidad, propiedades));
+        }
+
+        /// <summary>
+        /// Registra la entidad segun la accion: "01" insertar, "02" modificar, "03" eliminar.
+        /// </summary>
+        public static void Registrar<T>(T entidad, string accion)
+        {
+            switch (accion)
+            {
+                case "01": Insertar(entidad); break;
+                case "02": Modificar(entidad); break;
+                case "03": Eliminar(entidad); break;
+            }
         }
 
         /// <summary>

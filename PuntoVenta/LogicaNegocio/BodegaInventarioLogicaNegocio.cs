@@ -38,7 +38,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// Suma la cantidad (negativa para restar) a las existencias del artículo en la bodega;
         /// si el artículo aún no tiene fila en esa bodega, la crea con esa cantidad.
         /// </summary>
-        public void ActualizarExistencias(int idBodega, int idItem, decimal cantidad)
+        internal void ActualizarExistencias(int idBodega, int idItem, decimal cantidad)
         {
             AccesoDatos.Ejecutar("INSERT INTO BodegaInventario (IdBodega, IdItem, Existencias) VALUES (@idBodega, @idItem, @cantidad)"
                 + " ON DUPLICATE KEY UPDATE Existencias = COALESCE(Existencias, 0) + @cantidad", new { idBodega, idItem, cantidad });

@@ -30,12 +30,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// </summary>
         public void RegistrarCliente(Cliente cliente, string accion)
         {
-            switch (accion)
-            {
-                case "01": AccesoDatos.Insertar(cliente); break;
-                case "02": AccesoDatos.Modificar(cliente); break;
-                case "03": AccesoDatos.Eliminar(cliente); break;
-            }
+            AccesoDatos.Registrar(cliente, accion);
         }
     }
 }

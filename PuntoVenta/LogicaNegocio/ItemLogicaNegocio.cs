@@ -29,12 +29,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         {
             AccesoDatos.EnTransaccion(() =>
             {
-                switch (accion)
-                {
-                    case "01": AccesoDatos.Insertar(item); break;
-                    case "02": AccesoDatos.Modificar(item); break;
-                    case "03": AccesoDatos.Eliminar(item); break;
-                }
+                AccesoDatos.Registrar(item, accion);
                 if (!actualizarInventario)
                     return;
                 List<BodegaInventario> bodegas = AccesoDatos.Consultar(new BodegaInventario { IdItem = item.IdItem });

@@ -21,12 +21,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// </summary>
         public void RegistrarMovimientoDinero(MovimientoDinero movimientoDinero, string accion)
         {
-            switch (accion)
-            {
-                case "01": AccesoDatos.Insertar(movimientoDinero); break;
-                case "02": AccesoDatos.Modificar(movimientoDinero); break;
-                case "03": AccesoDatos.Eliminar(movimientoDinero); break;
-            }
+            AccesoDatos.Registrar(movimientoDinero, accion);
         }
     }
 }

@@ -21,12 +21,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// </summary>
         public void RegistrarProveedor(Proveedor proveedor, string accion)
         {
-            switch (accion)
-            {
-                case "01": AccesoDatos.Insertar(proveedor); break;
-                case "02": AccesoDatos.Modificar(proveedor); break;
-                case "03": AccesoDatos.Eliminar(proveedor); break;
-            }
+            AccesoDatos.Registrar(proveedor, accion);
         }
     }
 }

@@ -37,12 +37,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// </summary>
         public void RegistrarTerminal(Terminal terminal, string accion)
         {
-            switch (accion)
-            {
-                case "01": AccesoDatos.Insertar(terminal); break;
-                case "02": AccesoDatos.Modificar(terminal); break;
-                case "03": AccesoDatos.Eliminar(terminal); break;
-            }
+            AccesoDatos.Registrar(terminal, accion);
         }
     }
 }

@@ -29,12 +29,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// </summary>
         public void RegistrarUsuario(Usuario usuario, string accion)
         {
-            switch (accion)
-            {
-                case "01": AccesoDatos.Insertar(usuario); break;
-                case "02": AccesoDatos.Modificar(usuario); break;
-                case "03": AccesoDatos.Eliminar(usuario); break;
-            }
+            AccesoDatos.Registrar(usuario, accion);
         }
     }
 }

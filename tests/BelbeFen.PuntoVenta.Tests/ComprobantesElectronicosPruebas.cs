@@ -242,4 +242,23 @@ namespace BelbeFen.PuntoVenta.Tests
             Assert.Equal(1130m, notaCredito.ResumenFactura.TotalComprobante);
         }
     }
+
+    /// <summary>
+    /// Respuesta de Hacienda a un documento, para leerla en las pruebas: Mensaje 1 aceptado, 3 rechazado (esquema v4.3).
+    /// </summary>
+    [XmlRoot("MensajeHacienda", Namespace = "https://cdn.comprobanteselectronicos.go.cr/xml-schemas/v4.3/mensajeHacienda")]
+    public class MensajeHacienda
+    {
+        public string Clave { get; set; }
+        public string NombreEmisor { get; set; }
+        public string TipoIdentificacionEmisor { get; set; }
+        public string NumeroCedulaEmisor { get; set; }
+        public string NombreReceptor { get; set; }
+        public string TipoIdentificacionReceptor { get; set; }
+        public string NumeroCedulaReceptor { get; set; }
+        public int Mensaje { get; set; }
+        public string DetalleMensaje { get; set; }
+        public decimal MontoTotalImpuesto { get; set; }
+        public decimal TotalFactura { get; set; }
+    }
 }
