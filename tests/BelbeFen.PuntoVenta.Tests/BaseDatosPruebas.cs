@@ -24,6 +24,18 @@ namespace BelbeFen.PuntoVenta.Tests
             }
             AccesoDatos.CadenaConexion = servidor + "Initial Catalog=" + nombre + ";";
         }
+
+        /// <summary>Guarda el valor del parámetro.</summary>
+        public static void Parametro(int id, string valor)
+        {
+            AccesoDatos.Ejecutar("REPLACE INTO Parametro (IdParametro, Valor) VALUES (@id, @valor)", new { id, valor });
+        }
+
+        /// <summary>El local deja de emitir comprobantes: las ventas de las demás pruebas no se firman.</summary>
+        public static void LocalSinComprobantes()
+        {
+            AccesoDatos.Ejecutar("UPDATE Local SET EmiteFacturaElectronica = 0");
+        }
     }
 
     [CollectionDefinition("BaseDatos")]

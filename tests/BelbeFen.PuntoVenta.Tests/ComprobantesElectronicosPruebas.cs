@@ -62,11 +62,6 @@ namespace BelbeFen.PuntoVenta.Tests
             });
         }
 
-        public static void Parametro(int id, string valor)
-        {
-            AccesoDatos.Ejecutar("REPLACE INTO Parametro (IdParametro, Valor) VALUES (@id, @valor)", new { id, valor });
-        }
-
         /// <summary>Venta de contado de una línea libre (2 x 500 + 13 %) en la terminal 2, como la registra la pantalla.</summary>
         public static Factura Vender(string tipoComprobante, Cliente cliente = null)
         {
@@ -114,7 +109,7 @@ namespace BelbeFen.PuntoVenta.Tests
         //Las ventas de otras pruebas no crean comprobantes
         public void Dispose()
         {
-            AccesoDatos.Ejecutar("UPDATE Local SET EmiteFacturaElectronica = 0");
+            BaseDatosPruebas.LocalSinComprobantes();
         }
 
         [Fact]
@@ -138,7 +133,7 @@ namespace BelbeFen.PuntoVenta.Tests
         [Fact]
         public void VentaSinFacturacionElectronicaNoCreaComprobante()
         {
-            AccesoDatos.Ejecutar("UPDATE Local SET EmiteFacturaElectronica = 0");
+            BaseDatosPruebas.LocalSinComprobantes();
             Factura factura = HaciendaPruebas.Vender("01");
             Assert.Empty(new ComprobanteElectronicoLogicaNegocio().ConsultarConDetalle(new ComprobanteElectronico { IdEmitio = factura.IdFactura + "" }));
         }
@@ -169,15 +164,15 @@ namespace BelbeFen.PuntoVenta.Tests
             Configuracion.Valores["CorreoDRATATIA.Servidor"] = "127.0.0.1";
             Configuracion.Valores["CorreoDRATATIA.Puerto"] = smtp.Configuration.Port + "";
             Configuracion.Valores["CorreoDRATATIA.Remitente"] = "facturas@prueba.cr";
-            HaciendaPruebas.Parametro(12, "0");
-            HaciendaPruebas.Parametro(3, "1");
+            BaseDatosPruebas.Parametro(12, "0");
+            BaseDatosPruebas.Parametro(3, "1");
             string correo = "cliente" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@prueba.cr";
             Cliente cliente = new Cliente { TipoIdentificacion = "01", Identificacion = "202020202", Nombre = "Cliente " + correo, CorreoElectronico = correo, Estado = true };
             AccesoDatos.Insertar(cliente);
             Factura factura = HaciendaPruebas.Vender("01", cliente);
 
             HaciendaPruebas.Consultar();
-            HaciendaPruebas.Parametro(3, "0");
+            BaseDatosPruebas.Parametro(3, "0");
 
             ComprobanteElectronico comprobante = HaciendaPruebas.Comprobante(factura.IdFactura + "", "01");
             SmtpMessage recibido = smtp.ReceivedEmail.Single(m => m.ToAddresses.Any(d => d.Address == correo));
@@ -195,7 +190,7 @@ namespace BelbeFen.PuntoVenta.Tests
         [Fact]
         public void ClaveYConsecutivoConSuFormato()
         {
-            HaciendaPruebas.Parametro(1, "3");
+            BaseDatosPruebas.Parametro(1, "3");
             ComprobanteElectronico primero = HaciendaPruebas.Comprobante(HaciendaPruebas.Vender("04").IdFactura + "", "04");
             ComprobanteElectronico segundo = HaciendaPruebas.Comprobante(HaciendaPruebas.Vender("04").IdFactura + "", "04");
 

@@ -23,7 +23,7 @@ namespace BelbeFen.PuntoVenta.Tests
 
         public void Dispose()
         {
-            AccesoDatos.Ejecutar("UPDATE Local SET EmiteFacturaElectronica = 0");
+            BaseDatosPruebas.LocalSinComprobantes();
         }
 
         //El texto del archivo del proveedor: el XML firmado del comprobante de una venta

@@ -70,7 +70,7 @@ namespace BelbeFen.PuntoVenta.Tests
         {
             string archivo = Path.GetTempFileName();
             foreach (var (id, valor) in new[] { (2, archivo), (4, corte), (5, saltos), (6, "Resolucion DGT-R-48-2016"), (7, "Gracias por su compra"), (10, totalIVI), (11, papel58) })
-                AccesoDatos.Ejecutar("REPLACE INTO Parametro (IdParametro, Valor) VALUES (@id, @valor)", new { id, valor });
+                BaseDatosPruebas.Parametro(id, valor);
             return archivo;
         }
 
@@ -151,7 +151,7 @@ namespace BelbeFen.PuntoVenta.Tests
             facturas.RegistrarFactura(venta, "01");
             Factura factura = facturas.ObtenerTodos().Single(x => x.IdFactura == venta.IdFactura);
             factura.ListadoFacturaItem = lineas.ConsultarConDetalle(new FacturaItem { IdFactura = factura.IdFactura });
-            AccesoDatos.Ejecutar("REPLACE INTO Parametro (IdParametro, Valor) VALUES (2, '')");
+            BaseDatosPruebas.Parametro(2, "");
             Assert.Throws<InvalidOperationException>(() => facturas.ImprimirFactura(factura, true));
             string archivo = Impresora("1", "3", "1", "1");
 

@@ -67,7 +67,7 @@ namespace BelbeFen.PuntoVenta.Tests
         //El local de prueba no emite comprobantes: las ventas de las demás pruebas no firman con su llave
         public void Dispose()
         {
-            AccesoDatos.Ejecutar("UPDATE Local SET EmiteFacturaElectronica = 0");
+            BaseDatosPruebas.LocalSinComprobantes();
         }
 
         [Fact]
