@@ -293,6 +293,7 @@ namespace BelbeFen.UC
         /// </summary>
         public void MostrarItemComun()
         {
+            if (!IsEnabled) return; //Sin llave válida (ValidarKey) F5 no agrega líneas
             try
             {
                 Window window1 = new Window();
@@ -355,6 +356,7 @@ namespace BelbeFen.UC
         /// </summary>
         public void Pagar()
         {
+            if (!IsEnabled) return; //Sin llave válida (ValidarKey) F9 no registra la venta
             BindingExpression bindingExpressionFechaFactura;
             FacturaLogicaNegocio facturaLogicaNegocio = null;
             try

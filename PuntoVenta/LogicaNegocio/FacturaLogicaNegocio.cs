@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using BelbeFen.PuntoVenta.Entidades;
 
@@ -15,8 +17,9 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// <summary>
         /// Registra la factura. "01": la guarda con el siguiente número, sus líneas y sus medios de
         /// pago, rebaja las existencias de la bodega 1 por cada línea de catálogo y, si es a crédito
-        /// ("02"), abre la cuenta por cobrar del cliente con saldo igual al total; después imprime el
-        /// tiquete si imprimirTiquete está marcado.
+        /// ("02"), abre la cuenta por cobrar del cliente con saldo igual al total y, como último paso,
+        /// imprime el tiquete si imprimirTiquete está marcado: si la impresión falla no se guarda
+        /// nada y la misma factura se puede pagar de nuevo.
         /// "07": la anula (Estado "03"), devuelve las existencias y cierra la cuenta por cobrar.
         /// Todo en una transacción.
         /// </summary>
@@ -44,9 +47,9 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         if (factura.ModoPago == "02")
                             AccesoDatos.Insertar(new CuentaPorCobrar { IdCliente = factura.IdCliente, IdFactura = factura.IdFactura, FechaRegistro = factura.FechaRegistro, Monto = factura.Total, Saldo = factura.Total });
                         new ComprobanteElectronicoLogicaNegocio().Generar(factura, accion); //Comprobante electrónico pendiente
+                        if (factura.imprimirTiquete)
+                            ImprimirFactura(factura, false);
                     });
-                    if (factura.imprimirTiquete)
-                        ImprimirFactura(factura, false);
                     break;
                 case "07":
                     AccesoDatos.EnTransaccion(() =>
@@ -78,10 +81,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
         /// <summary>
         /// Imprime el tiquete de la factura con sus líneas, medios de pago y cliente; reimpresion lo
-        /// marca como copia. Usa los parámetros 2 (impresora: recurso compartido, dispositivo o
-        /// archivo), 4 ("1" corta el papel), 5 (saltos de línea al final), 6 (resolución de Hacienda),
-        /// 7 (mensaje final), 10 ("1" montos con impuesto incluido) y 11 ("1" papel de 58 mm, 32
-        /// columnas; si no, 76 mm, 42 columnas). Escribe los bytes tal cual (ESC/POS, página 1252).
+        /// marca como copia. Usa los parámetros 2 (impresora: en Windows el nombre de su cola de
+        /// impresión; en otro sistema un dispositivo o archivo), 4 ("1" corta el papel), 5 (saltos de
+        /// línea al final), 6 (resolución de Hacienda), 7 (mensaje final), 10 ("1" montos con impuesto
+        /// incluido) y 11 ("1" papel de 58 mm, 32 columnas; si no, 76 mm, 42 columnas). Los bytes van
+        /// tal cual (ESC/POS, página 1252): en Windows como un documento RAW a la cola de impresión,
+        /// en otro sistema escritos en el archivo o dispositivo.
         /// </summary>
         public void ImprimirFactura(Factura factura, bool reimpresion)
         {
@@ -149,7 +154,61 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             bytes.AddRange(Encoding.GetEncoding("iso-8859-1").GetBytes(texto.ToString()));
             if (parametro(4) == "1")
                 bytes.AddRange(new byte[] { 0x1D, 0x56, 0x01 });                 //GS V 1 corte parcial
-            File.WriteAllBytes(impresora, bytes.ToArray());
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+                EnviarAImpresora(impresora, bytes.ToArray());
+            else
+                File.WriteAllBytes(impresora, bytes.ToArray());
         }
+
+        //Envía los bytes a la cola de impresión de Windows como un solo documento RAW (winspool)
+        private static void EnviarAImpresora(string impresora, byte[] bytes)
+        {
+            IntPtr manejador = IntPtr.Zero;
+            try
+            {
+                if (!OpenPrinter(impresora, out manejador, IntPtr.Zero) || StartDocPrinter(manejador, 1, new DocInfo1 { pDocName = "Tiquete", pDatatype = "RAW" }) == 0)
+                    throw new Win32Exception(Marshal.GetLastWin32Error(), "No se pudo abrir la impresora " + impresora + ".");
+                bool escrito = StartPagePrinter(manejador) && WritePrinter(manejador, bytes, bytes.Length, out int escritos) && escritos == bytes.Length;
+                int error = Marshal.GetLastWin32Error();
+                EndPagePrinter(manejador);
+                EndDocPrinter(manejador);
+                if (!escrito)
+                    throw new Win32Exception(error, "No se pudo escribir en la impresora " + impresora + ".");
+            }
+            finally
+            {
+                if (manejador != IntPtr.Zero)
+                    ClosePrinter(manejador);
+            }
+        }
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private class DocInfo1
+        {
+            public string pDocName;
+            public string pOutputFile;
+            public string pDatatype;
+        }
+
+        [DllImport("winspool.drv", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern bool OpenPrinter(string pPrinterName, out IntPtr phPrinter, IntPtr pDefault);
+
+        [DllImport("winspool.drv", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern int StartDocPrinter(IntPtr hPrinter, int Level, [In] DocInfo1 pDocInfo);
+
+        [DllImport("winspool.drv", SetLastError = true)]
+        private static extern bool StartPagePrinter(IntPtr hPrinter);
+
+        [DllImport("winspool.drv", SetLastError = true)]
+        private static extern bool WritePrinter(IntPtr hPrinter, byte[] pBuf, int cbBuf, out int pcWritten);
+
+        [DllImport("winspool.drv", SetLastError = true)]
+        private static extern bool EndPagePrinter(IntPtr hPrinter);
+
+        [DllImport("winspool.drv", SetLastError = true)]
+        private static extern bool EndDocPrinter(IntPtr hPrinter);
+
+        [DllImport("winspool.drv", SetLastError = true)]
+        private static extern bool ClosePrinter(IntPtr hPrinter);
     }
 }

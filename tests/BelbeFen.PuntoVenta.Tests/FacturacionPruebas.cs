@@ -108,6 +108,33 @@ namespace BelbeFen.PuntoVenta.Tests
         }
 
         [Fact]
+        public void ImpresionFallidaNoGuardaLaVentaYLaMismaFacturaSePagaDespues()
+        {
+            Item item = NuevoItem(10);
+            Factura factura = NuevaFactura("01", null, Linea(item, 2));
+            factura.imprimirTiquete = true;
+            factura.ListadoFacturaMedioPago.Add(new FacturaMedioPago { IdMedioPago = "01", Monto = 2260 });
+            int anteriores = facturas.ObtenerTodos().Count;
+            BaseDatosPruebas.Parametro(2, "");
+
+            Assert.Throws<InvalidOperationException>(() => facturas.RegistrarFactura(factura, "01"));
+
+            Assert.Equal(anteriores, facturas.ObtenerTodos().Count);
+            Assert.Empty(AccesoDatos.Consultar(new FacturaItem { IdFactura = factura.IdFactura }));
+            Assert.Empty(AccesoDatos.Consultar(new FacturaMedioPago { IdFactura = factura.IdFactura }));
+            Assert.Equal(10, Existencias(item));
+
+            string archivo = Impresora("0", "0", "0", "0");
+            facturas.RegistrarFactura(factura, "01");
+
+            File.Delete(archivo);
+            Assert.Equal(anteriores + 1, facturas.ObtenerTodos().Count);
+            Assert.Single(AccesoDatos.Consultar(new FacturaItem { IdFactura = factura.IdFactura }));
+            Assert.Single(AccesoDatos.Consultar(new FacturaMedioPago { IdFactura = factura.IdFactura }));
+            Assert.Equal(8, Existencias(item));
+        }
+
+        [Fact]
         public void VentaACreditoAbreLaCuentaPorCobrarYRebajaExistencias()
         {
             Cliente cliente = NuevoCliente();
