@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Text.RegularExpressions;
 
 namespace BelbeFen.PuntoVenta.Entidades
 {
@@ -33,17 +32,13 @@ namespace BelbeFen.PuntoVenta.Entidades
         }
 
         /// <summary>
-        /// "Campo Requerido" si la propiedad es requerida y está vacía; un correo electrónico escrito
-        /// se valida por su formato. Sin error devuelve null.
+        /// "Campo Requerido" si la propiedad es requerida y está vacía. Sin error devuelve null.
         /// </summary>
         protected string Validar(string propiedad, params string[] requeridos)
         {
             object valor = GetType().GetProperty(propiedad)?.GetValue(this);
             if (requeridos.Contains(propiedad) && string.IsNullOrWhiteSpace(valor?.ToString()))
                 return "Campo Requerido";
-            if (propiedad == "CorreoElectronico" && !string.IsNullOrWhiteSpace(valor as string)
-                && !Regex.IsMatch(((string)valor).Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
-                return "Correo electrónico no válido";
             return null;
         }
     }

@@ -16,11 +16,17 @@ namespace LogicaNegocios
     public class UtilidadesLogicaNegocios
     {
         /// <summary>
-        /// Ejecuta "UPDATE tabla SET asignacion WHERE condicion" con los textos tal como vienen.
+        /// Ejecuta "UPDATE tabla SET asignacion WHERE condicion" con los textos tal como vienen. La
+        /// sesión lleva NO_BACKSLASH_ESCAPES: una barra invertida en un texto se guarda como se
+        /// escribió (la conexión vuelve al modo normal al devolverse al grupo).
         /// </summary>
         public void ActualizarCampo(string tabla, string asignacion, string condicion)
         {
-            AccesoDatos.Ejecutar("UPDATE " + tabla + " SET " + asignacion + " WHERE " + condicion);
+            AccesoDatos.EnTransaccion(() =>
+            {
+                AccesoDatos.Ejecutar("SET SESSION sql_mode = CONCAT(@@SESSION.sql_mode, ',NO_BACKSLASH_ESCAPES')");
+                AccesoDatos.Ejecutar("UPDATE " + tabla + " SET " + asignacion + " WHERE " + condicion);
+            });
         }
 
         /// <summary>

@@ -31,6 +31,12 @@ namespace BelbeFen.PuntoVenta.Tests
             Guardar(new Parametro { IdParametro = 9, Valor = "0" });
 
             Assert.Equal("0", negocio.ObtenerTodos().Find(p => p.IdParametro == 9).Valor);
+
+            //La impresora compartida (parámetro 2) se guarda tal como se escribe
+            Guardar(new Parametro { IdParametro = 2, Valor = @"\\CAJA1\EPSON TM-T20" });
+            Guardar(new Parametro { IdParametro = 2, Valor = @"\\CAJA1\EPSON TM-T20" });
+
+            Assert.Equal(@"\\CAJA1\EPSON TM-T20", negocio.ObtenerTodos().Find(p => p.IdParametro == 2).Valor);
         }
     }
 }
