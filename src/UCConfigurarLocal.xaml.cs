@@ -143,6 +143,11 @@ namespace BelbeFen.UC
             cbTipoIdentificacion.ItemsSource = lista;
             cbTipoIdentificacion.DisplayMemberPath = "Descripcion";
             cbTipoIdentificacion.SelectedValuePath = "Valor";
+
+            // Selecting by value picks the first "03" entry, so a stored 12-digit residence
+            // identification selects its own entry.
+            if (EmisorFacturaElectronica != null && EmisorFacturaElectronica.TipoIdentificacion == "03" && EmisorFacturaElectronica.Identificacion?.Length == 12)
+                cbTipoIdentificacion.SelectedItem = lista[3];
         }
 
         protected void CargarComboProvincia()
@@ -466,9 +471,10 @@ namespace BelbeFen.UC
                 else if (EmisorFacturaElectronica.TipoIdentificacion == "03")
                 {
                     // Two list entries share the value "03", so SelectedValue alone cannot tell
-                    // them apart. The displayed text picks the mask: 11 digits for the "(11)"
-                    // entry, 12 for every other "03" entry.
-                    string modalidad = cbTipoIdentificacion.Text;
+                    // them apart. The selected entry's text picks the mask: 11 digits for the
+                    // "(11)" entry, 12 for every other "03" entry. The combo's Text still holds the
+                    // previous entry while this event runs.
+                    string modalidad = (cbTipoIdentificacion.SelectedItem as Utilitaria<string>)?.Descripcion;
                     if (modalidad == "Residencia (DIMEX)(11)")
                     {
                         txtIdentificacion.Mask = "00000000000";

@@ -38,12 +38,13 @@ namespace BelbeFen.UC
             this.DataContext = this;
             // Nuevo already loads the grid, and the constructor loads it again below.
             Nuevo();
-            // Nuevo leaves change tracking on, and these lines turn it off again until Nuevo or a
-            // grid selection enables it.
+            // Nuevo leaves change tracking on, and these lines turn it off while the grid and the
+            // status combo load. It is on again once they are loaded.
             modificoDatos = false;
             tomarEncuentaCambios = false;
             CargarDataGrid();
             CargarComboEstado();
+            tomarEncuentaCambios = true;
         }
 
         public Terminal Terminal
@@ -173,10 +174,11 @@ namespace BelbeFen.UC
             }
             catch (Exception exe)
             {
+                validado = false;
                 ManejoExcepciones.ManejoExcepcion(exe);
             }
-            // The result is false when validation failed. The selection handler then does not load
-            // the new row.
+            // The result is false when validation or the save failed. The selection handler then
+            // does not load the new row.
             return validado;
         }
         /// <summary>
@@ -281,6 +283,12 @@ namespace BelbeFen.UC
         {
             try
             {
+                // The clicked row is kept before saving or reloading, which clear the selection.
+                // With no row selected (UnselectAll, a reload or the filter) the loaded Terminal
+                // and the action stay as they are.
+                Terminal seleccionada = (Terminal)dgTerminal.SelectedItem;
+                if (seleccionada == null)
+                    return;
                 // guardado stays true when there are no changes or the user declines to save, so
                 // the new selection is loaded.
                 bool guardado = true;
@@ -304,9 +312,7 @@ namespace BelbeFen.UC
                 if (guardado)
                 {
                     tomarEncuentaCambios = false;
-                    // SelectedItem can be null after UnselectAll or a reload, so Terminal may
-                    // become null.
-                    Terminal = (Terminal)dgTerminal.SelectedItem;
+                    Terminal = seleccionada;
                     modificoDatos = false;
                     tomarEncuentaCambios = true;
                     CambiarColorControles(Brushes.Black);

@@ -32,6 +32,7 @@ namespace BelbeFen.UC
             modificoDatos = false;
             tomarEncuentaCambios = false;
             CargarDataGrid();
+            tomarEncuentaCambios = true;
         }
 
         protected void CargarDataGrid()
@@ -133,6 +134,7 @@ namespace BelbeFen.UC
             }
             catch (Exception ex)
             {
+                resultado = false;
                 ManejoExcepciones.ManejoExcepcion(ex);
             }
 
@@ -241,6 +243,11 @@ namespace BelbeFen.UC
         {
             try
             {
+                // La fila escogida se guarda antes de guardar o recargar, que limpian la selección;
+                // sin fila escogida el usuario cargado y la acción no cambian.
+                Usuario usuarioSeleccionado = (Usuario)dgUsuario.SelectedItem;
+                if (usuarioSeleccionado == null)
+                    return;
                 bool resultado = true;
                 if (modificoDatos)
                 {
@@ -256,9 +263,11 @@ namespace BelbeFen.UC
                         modificoDatos = false;
                     }
                 }
+                if (!resultado)
+                    return;
 
                 tomarEncuentaCambios = false;
-                Usuario = (Usuario)dgUsuario.SelectedItem;
+                Usuario = usuarioSeleccionado;
                
                 if (Usuario != null)
                 {

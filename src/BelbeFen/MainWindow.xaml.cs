@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -138,7 +139,8 @@ namespace BelbeFen
             }
             finally
             {
-                this.wordDocument.Close(Type.Missing, Type.Missing, Type.Missing);
+                this.wordDocument?.Close(Type.Missing, Type.Missing, Type.Missing);
+                WordApp.Quit(Type.Missing, Type.Missing, Type.Missing);
             }
         }
 
@@ -148,8 +150,8 @@ namespace BelbeFen
 
         #region Metodos Auxiliares
         string ftpServerIP = "ftp.updates.example/Compact/";
-        string ftpUserID = "<FTP_USER>";
-        string ftpPassword = "<FTP_PASSWORD>";
+        string ftpUserID = ConfigurationManager.AppSettings["FtpUsuario"];
+        string ftpPassword = ConfigurationManager.AppSettings["FtpClave"];
         string remoteDir = "Compact";
         string localDestnDir = "C:\\MIRILIX_System\\Release";
         public string[] GetFileList()
@@ -178,6 +180,8 @@ namespace BelbeFen
                     line = reader.ReadLine();
                 }
                 result.Remove(result.ToString().LastIndexOf('\n'), 1);
+                reader.Close();
+                response.Close();
                 return result.ToString().Split('\n');
             }
             catch (Exception ex)
@@ -221,37 +225,20 @@ namespace BelbeFen
                 reqFTP.Method = WebRequestMethods.Ftp.DownloadFile;
                 reqFTP.UseBinary = true;
                 reqFTP.UsePassive = true;
-                response = (FtpWebResponse)reqFTP.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-                XmlDocument document = new XmlDocument();
-                document.XmlResolver = null;
-                using (XmlReader myReader = XmlReader.Create(responseStream))
+                using (response = (FtpWebResponse)reqFTP.GetResponse())
+                using (FileStream writer = new FileStream(rutaLocal, FileMode.Create))
                 {
-                    document.Load(responseStream);
-                }
-
-                using (Stream segundoStream = response.GetResponseStream())
-                {
-                    using (XmlReader myReader = XmlReader.Create(segundoStream))
+                    Stream responseStream = response.GetResponseStream();
+                    int bufferSize = 2048;
+                    byte[] buffer = new byte[bufferSize];
+                    int readCount;
+                    readCount = responseStream.Read(buffer, 0, bufferSize);
+                    while (readCount > 0)
                     {
-                        document.Load(segundoStream);
+                        writer.Write(buffer, 0, readCount);
+                        readCount = responseStream.Read(buffer, 0, bufferSize);
                     }
                 }
-
-
-                FileStream writer = new FileStream(rutaLocal, FileMode.Create);
-                int bufferSize = 2048;
-                byte[] buffer = new byte[bufferSize];
-                int readCount;
-                readCount = responseStream.Read(buffer, 0, bufferSize);
-                while (readCount > 0)
-                {
-                    writer.Write(buffer, 0, readCount);
-                    readCount = responseStream.Read(buffer, 0, bufferSize);
-                }
-
-                writer.Close();
-                response.Close();
             }
             catch (WebException ex)
             {
@@ -340,13 +327,13 @@ namespace BelbeFen
                 // Get the object used to communicate with the server.
                 var fileNameAplicacion = Path.GetFileName(fileName);
                 FtpWebRequest request;
-                request = WebRequest.Create(new Uri(String.Format("ftp://{0}/{1}/{2}", "ftp://ftp.updates.example/", folderName, fileNameAplicacion))) as FtpWebRequest;
+                request = WebRequest.Create(new Uri(String.Format("ftp://{0}/{1}/{2}", "ftp.updates.example", folderName, fileNameAplicacion))) as FtpWebRequest;
                 request.Method = WebRequestMethods.Ftp.UploadFile;
 
                 request.UseBinary = true;
                 request.UsePassive = true;
                 request.KeepAlive = true;
-                request.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
+                request.Credentials = new NetworkCredential(ftpUserID, ftpPassword);
                 request.ConnectionGroupName = "group";
 
                 // Copy the contents of the file to the request stream.
@@ -363,6 +350,7 @@ namespace BelbeFen
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Upload Error");
             }
         }
 
@@ -409,7 +397,7 @@ namespace BelbeFen
                     using (StreamWriter sw = new StreamWriter(@"C:\MIRILIX_System\Conexion.mirilix"))
                     {
 
-                        sw.WriteLine("Data Source=localhost;Initial Catalog=MIRILIX_System;Persist Security Info=True;User ID=sa;Password=<DB_PASSWORD>;");
+                        sw.WriteLine(ConfigurationManager.AppSettings["ConexionBaseDatos"]);
                     }
                 }
             }
@@ -806,7 +794,7 @@ namespace BelbeFen
             {
                 try
                 {
-                    if (userControlActal.GetType() == typeof(UCFacturaDetalleTab))
+                    if (userControlActal.GetType() == typeof(UCFacturaDetalleTab) && datosSesion.ContenedorPrincipal.Children.Contains(userControlActal))
                     {
                         ((UCFacturaDetalleTab)userControlActal).Pagar();
                     }
@@ -821,7 +809,7 @@ namespace BelbeFen
             {
                 try
                 {
-                    if (userControlActal.GetType() == typeof(UCFacturaDetalleTab))
+                    if (userControlActal.GetType() == typeof(UCFacturaDetalleTab) && datosSesion.ContenedorPrincipal.Children.Contains(userControlActal))
                     {
                         ((UCFacturaDetalleTab)userControlActal).MostrarItemComun();
                     }

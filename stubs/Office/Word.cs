@@ -8,6 +8,9 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>Stand-in for Word's Application: it starts no Word.</summary>
     public class Application
     {
+        public void Quit(object saveChanges, object originalFormat, object routeDocument)
+        {
+        }
     }
 
     /// <summary>Stand-in for a Word document.</summary>
