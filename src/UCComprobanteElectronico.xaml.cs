@@ -67,13 +67,13 @@ namespace BelbeFen.UC
                 utilidadesLogicaNegocios.EnviarFacturasPendientesHacienda();
                 utilidadesLogicaNegocios.ConsultarComprobantesPendiente();
                 CargarDataGrid();
-                Mouse.OverrideCursor = Cursors.Arrow;
+                Mouse.OverrideCursor = null;
 
                 MessageBox.Show("Los datos se han enviado correctamente.", "Mensaje de confirmación", MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (Exception ex)
             {
-                Mouse.OverrideCursor = Cursors.Arrow;
+                Mouse.OverrideCursor = null;
                 Clases.ManejoExcepciones.ManejoExcepcion(ex);
             }
         }

@@ -108,6 +108,10 @@ namespace BelbeFen.UC
                     lblXML.Content = dlg.FileName;
                     string filecontent = File.ReadAllText(dlg.FileName);
                     StringReader sReader = new StringReader(filecontent);
+                    // The new file replaces the document loaded before, so none of the three
+                    // fields keeps an earlier one.
+                    facturaElectronica = null;
+                    tiqueteElectronico = null;
                     // Tried in a fixed order: credit note, then invoice, then ticket. The first
                     // type that deserializes wins, and the later attempts are skipped.
                     CargarXMLNotaCredito(sReader);
@@ -219,14 +223,16 @@ namespace BelbeFen.UC
         public dynamic ConvertXml(List<Type> listaTipos, StringReader archivoXml)
         {
             // Tries each type in list order and returns the first object that deserializes. It
-            // returns null when the list is empty or no type fits.
+            // returns null when the list is empty or no type fits. Each type reads the text from
+            // the start, since a failed attempt has already read from the reader.
             dynamic retorno = null;
+            string texto = archivoXml.ReadToEnd();
             foreach (var tipo in listaTipos)
             {
                 try
                 {
                     XmlSerializer serializer = new XmlSerializer(tipo);
-                    retorno = serializer.Deserialize(archivoXml);
+                    retorno = serializer.Deserialize(new StringReader(texto));
                     break;
                 }
                 catch
@@ -284,9 +290,10 @@ namespace BelbeFen.UC
                 }
                 // Runs after whichever branch ran, and after none if all three were null.
                 System.Windows.MessageBox.Show("El comprobante se ha registrado con exito.", "Mensaje de información", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                // Only the invoice field is reset here. The credit note and ticket fields keep
-                // their values after sending.
+                // The three fields are reset, so the document just sent is not sent again.
                 facturaElectronica = null;
+                notaCreditoElectronica = null;
+                tiqueteElectronico = null;
                 cbAccion.SelectedItem = null;
                 CargarInformacion(null);
             }

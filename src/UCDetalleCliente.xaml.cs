@@ -265,7 +265,7 @@ namespace BelbeFen.UC
                     txtIdentificacion.BorderBrush = Brushes.Red;
                 }
 
-                datosCorrectos = datosCorrectos && txtIdentificacion.IsMaskCompleted && Validation.GetErrors(txtCorreoElectronico).Count == 0
+                datosCorrectos = datosCorrectos && txtIdentificacion.IsMaskCompleted
                     && Validation.GetErrors(cbTipoIdentificacion).Count == 0
                     && Validation.GetErrors(txtIdentificacion).Count == 0
                     && Validation.GetErrors(cbEstado).Count == 0
@@ -470,7 +470,9 @@ namespace BelbeFen.UC
                 }
                 else if (Cliente.TipoIdentificacion == "03")
                 {
-                    string existStr = cbTipoIdentificacion.Text;
+                    // The combo's Text still holds the previous entry here; the selected entry
+                    // tells the two "03" entries apart.
+                    string existStr = (cbTipoIdentificacion.SelectedItem as Utilitaria<string>)?.Descripcion;
 
                     if (existStr == "Residencia (DIMEX)(11)")
                     {

@@ -352,7 +352,8 @@ namespace BelbeFen.UC
 
         /// <summary>
         /// Validates, takes the payment and registers the current Factura. Every early return still
-        /// goes through the finally block, which clears the payment list and resets the date.
+        /// goes through the finally block, which clears the payment list and drops the time of day
+        /// from the date.
         /// </summary>
         public void Pagar()
         {
@@ -538,12 +539,12 @@ namespace BelbeFen.UC
             {
                 // This runs after success, validation failures and cancelled payments alike.
                 // Clearing ListadoFacturaMedioPago keeps an abandoned attempt's payments from
-                // being added again on the next try. Resetting FechaRegistro drops the time of day
-                // added before registering.
+                // being added again on the next try. Keeping only the date of FechaRegistro drops
+                // the time of day added before registering, and keeps the date the user picked.
                 facturaLogicaNegocio = null;
                 Factura.ListadoFacturaMedioPago = new List<FacturaMedioPago>();
-                Factura.FechaRegistro = DateTime.Now.Date;
-                Mouse.OverrideCursor = Cursors.Arrow;
+                Factura.FechaRegistro = Factura.FechaRegistro?.Date ?? DateTime.Now.Date;
+                Mouse.OverrideCursor = null;
             }
         }
 

@@ -3,6 +3,7 @@ using BelbeFen.PuntoVenta.Entidades;
 using BelbeFen.PuntoVenta.LogicaNegocio;
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -66,10 +67,11 @@ namespace BelbeFen.UC
 
                 decimal cantidad = 0;
                 decimal precio = 0;
-                // Parses with the current culture. The input filter allows only a comma as the
-                // decimal separator.
-                bool resCantidad = decimal.TryParse(this.txtCantidad.Text, out cantidad);
-                bool resPrecio = decimal.TryParse(this.txtPrecio.Text, out precio);
+                // The input filter allows only a comma as the decimal separator, so the parse
+                // takes the comma as the decimal point whatever the machine's culture.
+                NumberFormatInfo formato = new NumberFormatInfo { NumberDecimalSeparator = "," };
+                bool resCantidad = decimal.TryParse(this.txtCantidad.Text, NumberStyles.AllowDecimalPoint, formato, out cantidad);
+                bool resPrecio = decimal.TryParse(this.txtPrecio.Text, NumberStyles.AllowDecimalPoint, formato, out precio);
 
                 // The non-short-circuit | still runs both parses. Either failure rejects the
                 // input.

@@ -187,7 +187,7 @@ namespace BelbeFen.UC
             }
             finally
             {
-                Mouse.OverrideCursor = Cursors.Arrow;
+                Mouse.OverrideCursor = null;
             }
         }
 
@@ -215,7 +215,7 @@ namespace BelbeFen.UC
             }
             finally
             {
-                Mouse.OverrideCursor = Cursors.Arrow;
+                Mouse.OverrideCursor = null;
             }
         }
 
@@ -277,7 +277,7 @@ namespace BelbeFen.UC
             }
             finally
             {
-                Mouse.OverrideCursor = Cursors.Arrow;
+                Mouse.OverrideCursor = null;
             }
         }
     }

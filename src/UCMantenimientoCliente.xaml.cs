@@ -41,13 +41,14 @@ namespace BelbeFen.UC
             // empty customer is bound from the start.
             Nuevo();
             // Tracking is off while the combos are filled, so their first SelectionChanged events
-            // are not counted as edits.
+            // are not counted as edits. It is on again once they are filled.
             modificoDatos = false;
             tomarEncuentaCambios = false;
             CargarComboTipoIdentificacion();
             CargarComboProvincia();
             CargarComboEstado();
             CargarComboCredito();
+            tomarEncuentaCambios = true;
         }
 
         /// <summary>
@@ -295,7 +296,6 @@ namespace BelbeFen.UC
                 // validation error. An empty identification never completes its mask, so it always
                 // blocks saving.
                 valido = valido && txtIdentificacion.IsMaskCompleted
-                        && Validation.GetErrors(txtCorreoElectronico).Count == 0
                         && Validation.GetErrors(cbTipoIdentificacion).Count == 0
                         && Validation.GetErrors(txtIdentificacion).Count == 0
                         && Validation.GetErrors(cbEstado).Count == 0
@@ -321,6 +321,7 @@ namespace BelbeFen.UC
             }
             catch (Exception ex)
             {
+                valido = false;
                 ManejoExcepciones.ManejoExcepcion(ex);
             }
             finally
@@ -483,9 +484,9 @@ namespace BelbeFen.UC
                 else if (Cliente.TipoIdentificacion == "03")
                 {
                     // Both DIMEX entries share the value "03", so the value cannot tell them
-                    // apart. The displayed text picks the mask: 11 digits for "(11)" and 12 digits
-                    // for "(12)".
-                    if (cbTipoIdentificacion.Text == "Residencia (DIMEX)(11)")
+                    // apart. The selected entry's text picks the mask: 11 digits for "(11)" and 12
+                    // digits for "(12)". The combo's Text still holds the previous entry here.
+                    if ((cbTipoIdentificacion.SelectedItem as Utilitaria<string>)?.Descripcion == "Residencia (DIMEX)(11)")
                     {
                         txtIdentificacion.Mask = "00000000000";
                     }
@@ -573,6 +574,12 @@ namespace BelbeFen.UC
         {
             try
             {
+                // The clicked row is kept before saving or reloading, which clear the selection.
+                // With no row selected (Nuevo, a reload or the filter) the loaded customer and the
+                // action stay as they are.
+                Cliente seleccionado = (Cliente)dgClientes.SelectedItem;
+                if (seleccionado == null)
+                    return;
                 bool pasoValidacion = true;
                 if (modificoDatos)
                 {
@@ -595,10 +602,12 @@ namespace BelbeFen.UC
                 if (pasoValidacion)
                 {
                     tomarEncuentaCambios = false;
-                    // SelectedItem is null when the selection is cleared, for example by Nuevo,
-                    // which leaves Cliente null. The edit action "02" is set here, and Guardar and
-                    // ModificoDatos rely on it.
-                    Cliente = (Cliente)dgClientes.SelectedItem;
+                    // The edit action "02" is set here, and Guardar and ModificoDatos rely on it.
+                    Cliente = seleccionado;
+                    // Selecting by value picks the first "03" entry, so a residence customer gets
+                    // the entry of its identification's length: index 2 is "(11)", 3 is "(12)".
+                    if (Cliente.TipoIdentificacion == "03")
+                        cbTipoIdentificacion.SelectedIndex = Cliente.Identificacion?.Length == 12 ? 3 : 2;
                     modificoDatos = false;
                     tomarEncuentaCambios = true;
                     CambiarColorControles(Brushes.Black);

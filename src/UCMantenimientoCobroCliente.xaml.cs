@@ -218,6 +218,9 @@ namespace BelbeFen.UC
 
                 cobro.Vuelto = ucPago.vuelto;
 
+                // A failed save leaves the earlier attempt's payments in the list; only this
+                // attempt's are saved.
+                cobro.listaCobroMedioPago.Clear();
                 foreach (var fmp in listaMedioPagos)
                 {
                     CobroMedioPago cobroMedioPago = new CobroMedioPago();
@@ -283,18 +286,19 @@ namespace BelbeFen.UC
                         if (resultado)
                         {
                             cobroCuentaPorCobrar.MontoCobrado = montoCobrado;
-                            // SaldoFinal is recomputed only when the amount fits the balance. For
+                            // SaldoFinal is recomputed when the amount fits the balance. For
                             // example, SaldoInicial 5000 and MontoCobrado 1200 give SaldoFinal
-                            // 3800. An amount over the balance resets MontoCobrado to 0 but leaves
-                            // SaldoFinal at its previous value.
-                            if (cobroCuentaPorCobrar.MontoCobrado <= cobroCuentaPorCobrar.SaldoInicial)
+                            // 3800. A negative amount or one over the balance resets MontoCobrado
+                            // to 0 and SaldoFinal to SaldoInicial.
+                            if (cobroCuentaPorCobrar.MontoCobrado >= 0 && cobroCuentaPorCobrar.MontoCobrado <= cobroCuentaPorCobrar.SaldoInicial)
                             {
                                 cobroCuentaPorCobrar.SaldoFinal = cobroCuentaPorCobrar.SaldoInicial - cobroCuentaPorCobrar.MontoCobrado;
                             }
                             else
                             {
-                                MessageBox.Show("El monto cobrado no puede ser mayor al saldo inicial. ", "Mensaje de Validación", MessageBoxButton.OK, MessageBoxImage.Warning);
+                                MessageBox.Show("El monto cobrado no puede ser negativo ni mayor al saldo inicial. ", "Mensaje de Validación", MessageBoxButton.OK, MessageBoxImage.Warning);
                                 cobroCuentaPorCobrar.MontoCobrado = 0;
+                                cobroCuentaPorCobrar.SaldoFinal = cobroCuentaPorCobrar.SaldoInicial;
                             }
                         }
                     }

@@ -28,7 +28,7 @@ namespace BelbeFen.UC
                 p.LoadXml(xamlString);
                 vide.xmlDocument = p;
             }
-            catch (Exception) { }
+            catch (Exception ex) { Clases.ManejoExcepciones.ManejoExcepcion(ex); }
         }
 
         public void SetXml(XmlDocument doc)
