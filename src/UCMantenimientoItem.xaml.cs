@@ -82,8 +82,8 @@ namespace BelbeFen.UC
             itemLogicaNegocio = new ItemLogicaNegocio();
             Nuevo();
 
-            // Nuevo has already armed change tracking; these lines switch it off again until a row
-            // is selected.
+            // Nuevo has already armed change tracking; these lines switch it off while the grid and
+            // the combos are filled, and it is armed again once they are.
             this.modificoDatos = false;
             this.tomarEncuentaCambios = false;
 
@@ -91,6 +91,7 @@ namespace BelbeFen.UC
             CargarComboTipoArticulo();
             CargarComboEstado();
             CargarComboUnidaMedida();
+            this.tomarEncuentaCambios = true;
         }
         #endregion
 
@@ -113,13 +114,17 @@ namespace BelbeFen.UC
             }
         }
         /// <summary>
-        /// A selection change can be triggered by reloading the grid, so the save prompt may appear
-        /// while the grid is being refreshed and not only when the user picks a row.
+        /// Reloading the grid, Nuevo or the filter clear the selection; with no row selected the
+        /// loaded item and the action stay as they are, and the prompt waits for a picked row.
         /// </summary>
         private void dgCajas_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             try
             {
+                // The clicked row is kept before saving or reloading, which clear the selection.
+                Item seleccionado = (Item)dgItems.SelectedItem;
+                if (seleccionado == null)
+                    return;
                 bool continuar = true;
                 //Valido si guardo los datos despues de un cambio
                 if (modificoDatos)
@@ -147,7 +152,7 @@ namespace BelbeFen.UC
                     // Tracking must stay off during this assignment; the bindings fire
                     // SelectionChanged and TextChanged on the combos and quantity boxes, and those
                     // would flag the freshly loaded item as modified.
-                    Item = (Item)dgItems.SelectedItem;
+                    Item = seleccionado;
                     this.modificoDatos = false;
                     this.tomarEncuentaCambios = true;
                     CambiarColorControles(Brushes.Black);
@@ -383,6 +388,7 @@ namespace BelbeFen.UC
             }
             catch (Exception ex)
             {
+                valido = false;
                 BelbeFen.Clases.ManejoExcepciones.ManejoExcepcion(ex);
             }
             finally
@@ -472,6 +478,7 @@ namespace BelbeFen.UC
             }
             catch (Exception ex)
             {
+                BelbeFen.Clases.ManejoExcepciones.ManejoExcepcion(ex);
             }
         }
 
@@ -502,6 +509,7 @@ namespace BelbeFen.UC
             }
             catch (Exception ex)
             {
+                BelbeFen.Clases.ManejoExcepciones.ManejoExcepcion(ex);
             }
         }
 
@@ -530,6 +538,7 @@ namespace BelbeFen.UC
             }
             catch (Exception ex)
             {
+                BelbeFen.Clases.ManejoExcepciones.ManejoExcepcion(ex);
             }
         }
 
@@ -560,6 +569,7 @@ namespace BelbeFen.UC
             }
             catch (Exception ex)
             {
+                BelbeFen.Clases.ManejoExcepciones.ManejoExcepcion(ex);
             }
         }
 

@@ -50,11 +50,13 @@ namespace BelbeFen.UC
             this.DataContext = this;
             // Nuevo runs before the type list is loaded, so the empty movement is bound before the
             // combo has items.
+            // Change tracking is off while the grid and the type list load, and on again after.
             Nuevo();
             modificoDatos = false;
             tomarEncuentaCambios = false;
             CargarDataGrid();
             CargarTipoMovimientoDinero();
+            tomarEncuentaCambios = true;
         }
         #endregion
         #region Metodos
@@ -217,14 +219,14 @@ namespace BelbeFen.UC
             }
             catch (Exception Ex)
             {
+                guardo = false;
                 ManejoExcepciones.ManejoExcepcion(Ex);
             }
             finally
             {
                 movimientoDineroLogicaNegocio = null;
             }
-            // Returns false when validation fails or a check rejects the save. After an exception
-            // it can still return true, because guardo is not reset in the catch.
+            // Returns false when validation fails, a check rejects the save or the save throws.
             return guardo;
         }
         protected void CambiarColorControles(Brush color)
@@ -264,6 +266,12 @@ namespace BelbeFen.UC
         {
             try
             {
+                // The clicked row is kept before saving or reloading, which clear the selection.
+                // With no row selected (Nuevo, a reload or the filter) the loaded movement and the
+                // action stay as they are.
+                MovimientoDinero seleccionado = (MovimientoDinero)dgMovimientos.SelectedItem;
+                if (seleccionado == null)
+                    return;
                 bool cambiar = true;
 
                 // When the user changes rows with unsaved edits, the new row is loaded only if the
@@ -291,7 +299,7 @@ namespace BelbeFen.UC
                     tomarEncuentaCambios = false;
                     // The selected row object is bound directly, so editing the fields changes the
                     // listed item itself until it is saved or the grid is reloaded.
-                    MovimientoDinero = (MovimientoDinero)dgMovimientos.SelectedItem;
+                    MovimientoDinero = seleccionado;
                     modificoDatos = false;
                     tomarEncuentaCambios = true;
                     if (movimientoDinero != null)

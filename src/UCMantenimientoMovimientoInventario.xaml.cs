@@ -337,11 +337,12 @@ namespace BelbeFen.UC
             try
             {
                 MovimientoInventarioItemLogicaNegocio movimientoInventarioItemLogicaNegocio = new MovimientoInventarioItemLogicaNegocio();
-                // Picking a saved movement makes it the bound header. A later save would then send
-                // it with whatever action the session holds.
+                // Picking a saved movement makes it the bound header, shown in mode "02", so a later
+                // save does not register it again. Only Nuevo switches back to "01".
                 MovimientoInventario = (MovimientoInventario)dgMovimientoInventario.SelectedItem;
                 if (MovimientoInventario != null)
                 {
+                    datosSesion.Accion = "02";
                     // This replaces the list object, so the grid and any later save use the lines
                     // loaded for the picked movement.
                     listaMovimientoInventarioItem = movimientoInventarioItemLogicaNegocio. ConsultarConDetalle(new MovimientoInventarioItem { IdMovimientoInventario=MovimientoInventario.IdMovimientoInventario});

@@ -39,12 +39,13 @@ namespace BelbeFen.UC
             // Nuevo runs before the combos are filled. The type and status values it assigns reach
             // the combos through the bound Proveedor.
             Nuevo();
-            // Nuevo leaves change tracking on, and these lines turn it off again. Edits are not
-            // tracked until Nuevo or a grid selection enables tracking.
+            // Nuevo leaves change tracking on, and these lines turn it off while the combos are
+            // filled. It is on again once they are.
             modificoDatos = false;
             tomarEncuentaCambios = false;
             CargarComboTipoIdentificacion();
             CargarComboEstado();
+            tomarEncuentaCambios = true;
         }
 
         public Proveedor Proveedor
@@ -201,12 +202,13 @@ namespace BelbeFen.UC
                 {
                     txtIdentificacion.Text = "";
                 }
-                // An incomplete identification gets a red border.
+                // An incomplete identification gets a red border and blocks saving. An empty one
+                // never completes its mask, so it blocks saving too.
                 if (!txtIdentificacion.IsMaskCompleted)
                 {
                     txtIdentificacion.BorderBrush = Brushes.Red;
                 }
-                validado = validado && Validation.GetErrors(cbEstado).Count == 0 && Validation.GetErrors(txtNombre).Count == 0;
+                validado = validado && txtIdentificacion.IsMaskCompleted && Validation.GetErrors(cbEstado).Count == 0 && Validation.GetErrors(txtNombre).Count == 0;
                 if (validado)
                 {
                     // The identification is stored without dashes, so "1-2345-6789" becomes
@@ -221,10 +223,11 @@ namespace BelbeFen.UC
             }
             catch (Exception exe)
             {
+                validado = false;
                 ManejoExcepciones.ManejoExcepcion(exe);
             }
-            // The result is false when validation failed. The grid selection handler uses it to
-            // decide whether to load the newly selected row.
+            // The result is false when validation or the save failed. The grid selection handler
+            // uses it to decide whether to load the newly selected row.
             return validado;
         }
 
@@ -359,6 +362,12 @@ namespace BelbeFen.UC
         {
             try
             {
+                // The clicked row is kept before saving or reloading, which clear the selection.
+                // With no row selected (UnselectAll, a reload or the filter) the loaded Proveedor
+                // and the action stay as they are.
+                Proveedor seleccionado = (Proveedor)dgProveedores.SelectedItem;
+                if (seleccionado == null)
+                    return;
                 // guardado stays true when there are no changes or the user declines to save, so
                 // the new selection is loaded.
                 bool guardado = true;
@@ -383,9 +392,7 @@ namespace BelbeFen.UC
                 if (guardado)
                 {
                     tomarEncuentaCambios = false;
-                    // SelectedItem can be null after UnselectAll or a reload, so Proveedor may
-                    // become null here.
-                    Proveedor = (Proveedor)dgProveedores.SelectedItem;
+                    Proveedor = seleccionado;
                     modificoDatos = false;
                     tomarEncuentaCambios = true;
                     CambiarColorControles(Brushes.Black);

@@ -20,10 +20,13 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// <summary>
         /// Registra el movimiento ("01" inserta) con sus líneas y aplica cada línea a las
         /// existencias de su bodega (la 1 si la línea no trae): TipoMovimiento "01" entrada suma,
-        /// "02" salida resta. Todo en una sola transacción.
+        /// "02" salida resta. Todo en una sola transacción. Con otra acción (un movimiento ya
+        /// guardado, escogido en el historial) no registra nada.
         /// </summary>
         public void RegistrarMovimientoInventario(MovimientoInventario movimiento, string accion)
         {
+            if (accion != "01")
+                return;
             decimal signo = movimiento.TipoMovimiento == "01" ? 1 : movimiento.TipoMovimiento == "02" ? -1 : 0;
             BodegaInventarioLogicaNegocio bodegaInventarioLogicaNegocio = new BodegaInventarioLogicaNegocio();
             AccesoDatos.EnTransaccion(() =>

@@ -41,6 +41,11 @@ namespace BelbeFen.PuntoVenta.Tests
             MovimientoInventarioItem linea = Assert.Single(new MovimientoInventarioItemLogicaNegocio()
                 .ConsultarConDetalle(new MovimientoInventarioItem { IdMovimientoInventario = entrada.IdMovimientoInventario }));
             Assert.Equal((10m, "L7", new DateTime(2030, 1, 31), idItem), (linea.Cantidad.Value, linea.Lote, linea.FechaVencimiento.Value, linea.Item.IdItem.Value));
+
+            //El movimiento escogido en el historial se guarda con la acción "02": no se registra otra vez
+            listado.listaMovimientoInventarioItems = new List<MovimientoInventarioItem> { linea };
+            movimientoInventarioLogicaNegocio.RegistrarMovimientoInventario(listado, "02");
+            Assert.Equal(6m, Assert.Single(Existencias(idItem, 1)).Existencias);
         }
 
         [Fact]
