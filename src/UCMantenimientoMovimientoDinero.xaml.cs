@@ -50,8 +50,8 @@ namespace BelbeFen.UC
             this.DataContext = this;
             // Nuevo runs before the type list is loaded, so the empty movement is bound before the
             // combo has items.
-            // Change tracking is off while the grid and the type list load, and on again after.
             Nuevo();
+            // Change tracking is off while the grid and the type list load, and on again after.
             modificoDatos = false;
             tomarEncuentaCambios = false;
             CargarDataGrid();
