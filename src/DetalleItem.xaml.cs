@@ -127,12 +127,12 @@ namespace BelbeFen.UC
         private bool Guardar()
         {
 
-            bool error = true;
-            PuntoVenta.LogicaNegocio.ItemLogicaNegocio locadorItem = null;
+            bool valido = true;
+            PuntoVenta.LogicaNegocio.ItemLogicaNegocio guardarItem = null;
             try
             {
                 System.Windows.Data.BindingExpression be;
-                locadorItem = new PuntoVenta.LogicaNegocio.ItemLogicaNegocio();
+                guardarItem = new PuntoVenta.LogicaNegocio.ItemLogicaNegocio();
 
 
                 // UpdateSource is forced on each validated binding so its rules run even on fields
@@ -157,7 +157,7 @@ namespace BelbeFen.UC
 
                 // Validation.GetErrors is read only after the UpdateSource calls above. Reading it
                 // earlier would miss errors in fields that were never edited.
-                error = error && !(Validation.GetErrors(cbTipoArticulo).Count > 0) && !(Validation.GetErrors(txtNombre).Count > 0) 
+                valido = valido && !(Validation.GetErrors(cbTipoArticulo).Count > 0) && !(Validation.GetErrors(txtNombre).Count > 0) 
                                              && !(Validation.GetErrors(txtCosto).Count > 0)  && 
                                               !(Validation.GetErrors(txtPrecioConImpuesto).Count > 0) && 
                                               !(Validation.GetErrors(txtPrecioSinImpuesto).Count > 0) && 
@@ -165,11 +165,11 @@ namespace BelbeFen.UC
                                              && !(Validation.GetErrors(cbEstado).Count > 0);
 
 
-                if (error)
+                if (valido)
                 {
                     // The window closes only after a successful save. On validation errors it
                     // stays open with the errors shown.
-                    locadorItem.RegistrarItem(Item, datosSesion.Accion, false, 0);
+                    guardarItem.RegistrarItem(Item, datosSesion.Accion, false, 0);
                     MessageBox.Show("Los datos se han guardaron correctamente.",
                            "Mensaje de confirmación", MessageBoxButton.OK, MessageBoxImage.Information);
                     // Clearing the flag makes ObtenerItem return the saved item to the caller.
@@ -186,10 +186,10 @@ namespace BelbeFen.UC
             }
             finally
             {
-                locadorItem = null;
+                guardarItem = null;
             }
 
-            return error;
+            return valido;
         }
 
         /// <summary>

@@ -143,9 +143,9 @@ namespace BelbeFen.UC
                     StackPanel sp = new StackPanel();
                     sp.HorizontalAlignment = HorizontalAlignment.Left;
                     sp.VerticalAlignment = VerticalAlignment.Top;
-                    UCMostrarDocumento ucMostrarConsecutivo = new UCMostrarDocumento();
-                    ucMostrarConsecutivo.SetXaml(comprobanteElectronico.XML);
-                    sp.Children.Add(ucMostrarConsecutivo);
+                    UCMostrarDocumento ucMostrarDocumento = new UCMostrarDocumento();
+                    ucMostrarDocumento.SetXml(comprobanteElectronico.XML);
+                    sp.Children.Add(ucMostrarDocumento);
                     sv.Content = sp;
                     window.Height = 555;
                     window.Width = 585;

@@ -28,21 +28,21 @@ namespace BelbeFen.UC
         {
             InitializeComponent();
             this.datosSesion = datosSesion;
-            CargarComboCredito();
+            CargarComboAccion();
         }
 
         /// <summary>
         /// this function use to load combobox with action options
         /// </summary>
-        protected void CargarComboCredito()
+        protected void CargarComboAccion()
         {
             // The value is the action code sent with the confirmation: 1 accepts, 2 accepts in
             // part and 3 rejects. The order of the list only sets what the user sees.
-            List<Utilitaria<string>> listaContado = new List<Utilitaria<string>>();
-            listaContado.Add(new Utilitaria<string>("2", "Acepatado parcial"));
-            listaContado.Add(new Utilitaria<string>("1", "Aceptado"));
-            listaContado.Add(new Utilitaria<string>("3", " Rechazado"));
-            cbAccion.ItemsSource = listaContado;
+            List<Utilitaria<string>> listaAccion = new List<Utilitaria<string>>();
+            listaAccion.Add(new Utilitaria<string>("2", "Acepatado parcial"));
+            listaAccion.Add(new Utilitaria<string>("1", "Aceptado"));
+            listaAccion.Add(new Utilitaria<string>("3", " Rechazado"));
+            cbAccion.ItemsSource = listaAccion;
             cbAccion.DisplayMemberPath = "Descripcion";
             cbAccion.SelectedValuePath = "Valor";
         }
@@ -273,20 +273,20 @@ namespace BelbeFen.UC
                 // only the first non-null one goes.
                 if (facturaElectronica != null)
                 {
-                    var ple = new ComprobanteElectronicoLogicaNegocio();
+                    var comprobanteElectronicoLogicaNegocio = new ComprobanteElectronicoLogicaNegocio();
                     // The selected value is turned into a string by concatenation, so the code
                     // goes out as text such as "1".
-                    ple.HaciendaCRI_EnviarComprobanteElectronicoReceptor(facturaElectronica, cbAccion.SelectedValue + "", 1);
+                    comprobanteElectronicoLogicaNegocio.HaciendaCRI_EnviarComprobanteElectronicoReceptor(facturaElectronica, cbAccion.SelectedValue + "", 1);
                 }
                 else if (notaCreditoElectronica!= null)
                 {
-                    var ple = new ComprobanteElectronicoLogicaNegocio();
-                    ple.HaciendaCRI_EnviarComprobanteElectronicoReceptor(notaCreditoElectronica, cbAccion.SelectedValue + "", 1);
+                    var comprobanteElectronicoLogicaNegocio = new ComprobanteElectronicoLogicaNegocio();
+                    comprobanteElectronicoLogicaNegocio.HaciendaCRI_EnviarComprobanteElectronicoReceptor(notaCreditoElectronica, cbAccion.SelectedValue + "", 1);
                 }
                 else if (tiqueteElectronico != null)
                 {
-                    var ple = new ComprobanteElectronicoLogicaNegocio();
-                    ple.HaciendaCRI_EnviarComprobanteElectronicoReceptor(tiqueteElectronico, cbAccion.SelectedValue + "", 1);
+                    var comprobanteElectronicoLogicaNegocio = new ComprobanteElectronicoLogicaNegocio();
+                    comprobanteElectronicoLogicaNegocio.HaciendaCRI_EnviarComprobanteElectronicoReceptor(tiqueteElectronico, cbAccion.SelectedValue + "", 1);
                 }
                 // Runs after whichever branch ran, and after none if all three were null.
                 System.Windows.MessageBox.Show("El comprobante se ha registrado con exito.", "Mensaje de información", MessageBoxButton.OK, MessageBoxImage.Asterisk);

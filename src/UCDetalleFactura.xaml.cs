@@ -67,7 +67,7 @@ namespace BelbeFen.UC
             // The key check runs in the constructor, so the control can be disabled before it is
             // ever shown.
             ValidarKey();
-            this.KeyDown += new System.Windows.Input.KeyEventHandler(BankView_KeyDown);
+            this.KeyDown += new System.Windows.Input.KeyEventHandler(UCDetalleFactura_KeyDown);
 
 
 
@@ -77,7 +77,7 @@ namespace BelbeFen.UC
 
         }
 
-        private void BankView_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void UCDetalleFactura_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             try
             {
@@ -358,7 +358,7 @@ namespace BelbeFen.UC
         public void Pagar()
         {
             if (!IsEnabled) return; //Sin llave válida (ValidarKey) F9 no registra la venta
-            BindingExpression bindingExpressionFechaFactura;
+            BindingExpression bindingExpression;
             FacturaLogicaNegocio facturaLogicaNegocio = null;
             try
             {
@@ -367,11 +367,11 @@ namespace BelbeFen.UC
                 // Pushes the combo and date picker values into Factura now, so that their
                 // ValidatesOnDataErrors errors are up to date before Validation.GetErrors is
                 // checked.
-                bindingExpressionFechaFactura = cbModoPago.GetBindingExpression(Selector.SelectedValueProperty);
-                if (bindingExpressionFechaFactura != null) bindingExpressionFechaFactura.UpdateSource();
+                bindingExpression = cbModoPago.GetBindingExpression(Selector.SelectedValueProperty);
+                if (bindingExpression != null) bindingExpression.UpdateSource();
 
-                bindingExpressionFechaFactura = dpFechaFactura.GetBindingExpression(DatePicker.SelectedDateProperty);
-                if (bindingExpressionFechaFactura != null) bindingExpressionFechaFactura.UpdateSource();
+                bindingExpression = dpFechaFactura.GetBindingExpression(DatePicker.SelectedDateProperty);
+                if (bindingExpression != null) bindingExpression.UpdateSource();
 
 
                 validar = validar && (Validation.GetErrors(cbModoPago).Count == 0)
@@ -1056,8 +1056,8 @@ namespace BelbeFen.UC
                 stackPanel.HorizontalAlignment = HorizontalAlignment.Left;
                 stackPanel.VerticalAlignment = VerticalAlignment.Top;
 
-                UCDetalleCliente ucDetalleItem = new UCDetalleCliente(datosSesion, window);
-                stackPanel.Children.Add(ucDetalleItem);
+                UCDetalleCliente ucDetalleCliente = new UCDetalleCliente(datosSesion, window);
+                stackPanel.Children.Add(ucDetalleCliente);
                 scrollViewer.Content = stackPanel;
                 window.Height = 510;
                 window.Width = 410;
@@ -1065,7 +1065,7 @@ namespace BelbeFen.UC
                 window.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
                 window.WindowStyle = System.Windows.WindowStyle.None;
                 window.ShowDialog();
-                var nuevoCliente = ucDetalleItem.ObtenerCliente();
+                var nuevoCliente = ucDetalleCliente.ObtenerCliente();
                 if (nuevoCliente == null)
                 {
                     Keyboard.Focus(txtCodigo);

@@ -134,13 +134,13 @@ namespace BelbeFen.UC
             try
             {
                 Window window = new Window();
-                Reportes.UC_RptInventario reporteWindow = new Reportes.UC_RptInventario();
+                Reportes.UC_RptInventario reporteInventario = new Reportes.UC_RptInventario();
 
                 // The report sits inside a ScrollViewer so it can be scrolled horizontally when
                 // wider than the 870-wide window.
                 ScrollViewer scrollViewer = new ScrollViewer() { HorizontalScrollBarVisibility = ScrollBarVisibility.Auto };
                 StackPanel stackPanel = new StackPanel() { HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Top };
-                stackPanel.Children.Add(reporteWindow);
+                stackPanel.Children.Add(reporteInventario);
 
                 scrollViewer.Content = stackPanel;
                 window.Height = 700;

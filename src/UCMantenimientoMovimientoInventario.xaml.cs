@@ -477,9 +477,9 @@ namespace BelbeFen.UC
                 panel.HorizontalAlignment = HorizontalAlignment.Left;
                 panel.VerticalAlignment = VerticalAlignment.Top;
 
-                DetalleItem cajaPago = new DetalleItem(datosSesion, ventana);
+                DetalleItem ucDetalleItem = new DetalleItem(datosSesion, ventana);
 
-                panel.Children.Add(cajaPago);
+                panel.Children.Add(ucDetalleItem);
 
                 scrollViewer.Content = panel;
 
@@ -492,7 +492,7 @@ namespace BelbeFen.UC
                 // ShowDialog blocks until the dialog closes the window it was given. Only after
                 // that is the item read from it.
                 ventana.ShowDialog();
-                item = cajaPago.ObtenerItem();
+                item = ucDetalleItem.ObtenerItem();
                 // A null item covers both a cancelled dialog and a failed creation. Either way,
                 // the item chosen before is lost.
                 if (item == null)

@@ -20,12 +20,12 @@ namespace BelbeFen.UC
            
         }
 
-        public void SetXaml(string xamlString)
+        public void SetXml(string xml)
         {
             try
             {
                 XmlDocument p = new XmlDocument();
-                p.LoadXml(xamlString);
+                p.LoadXml(xml);
                 vide.xmlDocument = p;
             }
             catch (Exception ex) { Clases.ManejoExcepciones.ManejoExcepcion(ex); }

@@ -413,12 +413,12 @@ namespace BelbeFen
         protected void CargarSesion()
         {
             rbPrincipal.IsEnabled = false;
-            UCAutenticacion txbContenido = new UCAutenticacion(datosSesion, rbPrincipal);
+            UCAutenticacion ucAutenticacion = new UCAutenticacion(datosSesion, rbPrincipal);
             DoubleAnimation doubleanimation = new DoubleAnimation();
 
-            txbContenido = new UCAutenticacion(datosSesion, rbPrincipal);
-            txbContenido.Opacity = 0;
-            datosSesion.ContenedorPrincipal.Children.Add(txbContenido);
+            ucAutenticacion = new UCAutenticacion(datosSesion, rbPrincipal);
+            ucAutenticacion.Opacity = 0;
+            datosSesion.ContenedorPrincipal.Children.Add(ucAutenticacion);
 
             doubleanimation.Completed += Animacion_Completed;
             doubleanimation.From = 0;
@@ -426,7 +426,7 @@ namespace BelbeFen
             doubleanimation.Duration = new Duration(TimeSpan.FromSeconds(0.7));
             doubleanimation.BeginTime = TimeSpan.FromSeconds(0.4);
             doubleanimation.RepeatBehavior = new RepeatBehavior(1);
-            txbContenido.BeginAnimation(OpacityProperty, doubleanimation);
+            ucAutenticacion.BeginAnimation(OpacityProperty, doubleanimation);
         }
 
         /// <summary>
