@@ -157,12 +157,12 @@ namespace BelbeFen.UC
 
                 // Validation.GetErrors is read only after the UpdateSource calls above. Reading it
                 // earlier would miss errors in fields that were never edited.
-                valido = valido && !(Validation.GetErrors(cbTipoArticulo).Count > 0) && !(Validation.GetErrors(txtNombre).Count > 0) 
-                                             && !(Validation.GetErrors(txtCosto).Count > 0)  && 
-                                              !(Validation.GetErrors(txtPrecioConImpuesto).Count > 0) && 
-                                              !(Validation.GetErrors(txtPrecioSinImpuesto).Count > 0) && 
-                                               !(Validation.GetErrors(cbUnidadMedia).Count > 0)
-                                             && !(Validation.GetErrors(cbEstado).Count > 0);
+                valido = valido && Validation.GetErrors(cbTipoArticulo).Count == 0 && Validation.GetErrors(txtNombre).Count == 0 
+                                             && Validation.GetErrors(txtCosto).Count == 0  && 
+                                              Validation.GetErrors(txtPrecioConImpuesto).Count == 0 && 
+                                              Validation.GetErrors(txtPrecioSinImpuesto).Count == 0 && 
+                                               Validation.GetErrors(cbUnidadMedia).Count == 0
+                                             && Validation.GetErrors(cbEstado).Count == 0;
 
 
                 if (valido)

@@ -34,7 +34,7 @@ namespace BelbeFen.UC
  
 
             da = new DoubleAnimation();
-            da.Completed += new EventHandler(Animacion_Completed);
+            da.Completed += Animacion_Completed;
             da.From = 1;
             da.To = 0;
             da.Duration = new Duration(TimeSpan.FromSeconds(0.5));

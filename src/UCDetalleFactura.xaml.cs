@@ -67,7 +67,7 @@ namespace BelbeFen.UC
             // The key check runs in the constructor, so the control can be disabled before it is
             // ever shown.
             ValidarKey();
-            this.KeyDown += new System.Windows.Input.KeyEventHandler(UCDetalleFactura_KeyDown);
+            this.KeyDown += UCDetalleFactura_KeyDown;
 
 
 
@@ -405,7 +405,7 @@ namespace BelbeFen.UC
                     // Picking a listed client sets both IdCliente and Cliente. Typing a name that
                     // is not in the list only sets Cliente.Nombre and leaves IdCliente unset, so a
                     // credit sale with only a typed name is rejected by the check below.
-                    if ((Cliente)cbCliente.SelectedItem != null)
+                    if (cbCliente.SelectedItem != null)
                     {
                         Factura.IdCliente = ((Cliente)cbCliente.SelectedItem).IdCliente;
                         Factura.Cliente = (Cliente)cbCliente.SelectedItem;
@@ -492,13 +492,11 @@ namespace BelbeFen.UC
 
                     if (rbFacturaElectronica.IsChecked.Value)
                     {
-                        // The string concatenation gives "01" for an electronic invoice and "04"
-                        // for an electronic ticket.
-                        Factura.TipoComprobanteElectronico = "0" + 1;
+                        Factura.TipoComprobanteElectronico = "01";
                     }
                     else
                     {
-                        Factura.TipoComprobanteElectronico = "0" + 4;
+                        Factura.TipoComprobanteElectronico = "04";
                     }
 
 

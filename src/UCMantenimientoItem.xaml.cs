@@ -42,7 +42,7 @@ namespace BelbeFen.UC
             {
                 // Reference comparison, so assigning the same instance raises no change
                 // notification and the bindings keep their pending edits.
-                if ((object)value == (object)item)
+                if (value == item)
                     return;
                 item = value;
                 this.OnNotifyPropertyChanged("Item");

@@ -86,9 +86,7 @@ namespace BelbeFen.UC
 
         public bool ImprimeTiquete()
         {
-            bool resultado = cbImprimeTiquete.IsChecked.HasValue && cbImprimeTiquete.IsChecked.Value;
-                
-            return resultado;
+            return cbImprimeTiquete.IsChecked.HasValue && cbImprimeTiquete.IsChecked.Value;
         }
 
         protected void AgregarMedioPago()

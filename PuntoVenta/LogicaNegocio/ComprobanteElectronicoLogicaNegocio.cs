@@ -75,7 +75,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             string tipo = accion == "07" ? "03" : factura.TipoComprobanteElectronico == "01" ? "01" : "04";
             EmisorFacturaElectronica emisor = AccesoDatos.Obtener(new EmisorFacturaElectronica { IdEmisorFacturaElectronica = 1 });
             Cliente cliente = factura.IdCliente != null ? AccesoDatos.Obtener(new Cliente { IdCliente = factura.IdCliente }) : factura.Cliente;
-            DocumentoElectronico documento = tipo == "01" ? new FacturaElectronica() : tipo == "04" ? (DocumentoElectronico)new TiqueteElectronico() : new NotaCreditoElectronica();
+            DocumentoElectronico documento = tipo == "01" ? new FacturaElectronica() : tipo == "04" ? new TiqueteElectronico() : new NotaCreditoElectronica();
             documento.FechaEmision = DateTime.Now;
             documento.NumeroConsecutivo = Consecutivo(tipo, factura.Caja?.IdTerminal ?? 1);
             documento.Clave = Clave(documento.FechaEmision, emisor.Identificacion, documento.NumeroConsecutivo);

@@ -60,8 +60,6 @@ namespace BelbeFen
 
         protected bool HayActulizacion()
         {
-            bool HayUpdate = false;
-
             try
             {
                 if (Utilidades.HayConeccionInternet())
@@ -107,7 +105,7 @@ namespace BelbeFen
             {
             }
 
-            return HayUpdate;
+            return false;
         }
 
         protected void Page_Load()
@@ -156,7 +154,6 @@ namespace BelbeFen
         string localDestnDir = "C:\\MIRILIX_System\\Release";
         public string[] GetFileList()
         {
-            string[] downloadFiles;
             StringBuilder result = new StringBuilder();
             FtpWebRequest reqFTP;
             WebResponse response = null;
@@ -194,8 +191,7 @@ namespace BelbeFen
                 {
                     response.Close();
                 }
-                downloadFiles = null;
-                return downloadFiles;
+                return null;
             }
         }
 
@@ -416,7 +412,6 @@ namespace BelbeFen
             UCAutenticacion ucAutenticacion = new UCAutenticacion(datosSesion, rbPrincipal);
             DoubleAnimation doubleanimation = new DoubleAnimation();
 
-            ucAutenticacion = new UCAutenticacion(datosSesion, rbPrincipal);
             ucAutenticacion.Opacity = 0;
             datosSesion.ContenedorPrincipal.Children.Add(ucAutenticacion);
 
