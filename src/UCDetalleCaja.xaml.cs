@@ -58,15 +58,15 @@ namespace BelbeFen.UC
         }
 
         /// <summary>
-        /// Abre una caja del usuario en la terminal escogida, con el monto (txtNumero_Copy) y las
-        /// observaciones (txtNumero_Copy1); su número queda en txtNumero.
+        /// Abre una caja del usuario en la terminal escogida, con el monto (txtMontoApertura) y las
+        /// observaciones (txtObservaciones); su número queda en txtNumero.
         /// </summary>
         private void btnAbrirCaja_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                caja = new Caja { IdTerminal = (int?)cbTerminal.SelectedValue, MontoApertura = decimal.Parse(txtNumero_Copy.Text),
-                    Observaciones = txtNumero_Copy1.Text, Login = datosSesion.UsuarioSistema.Login };
+                caja = new Caja { IdTerminal = (int?)cbTerminal.SelectedValue, MontoApertura = decimal.Parse(txtMontoApertura.Text),
+                    Observaciones = txtObservaciones.Text, Login = datosSesion.UsuarioSistema.Login };
                 new CajaLogicaNegocio().AbrirCaja(caja);
                 txtNumero.Text = caja.IdCaja.ToString();
             }
