@@ -296,7 +296,6 @@ CREATE TABLE IF NOT EXISTS ComprobanteElectronicoMensaje (
 -- Datos iniciales: la bodega principal
 INSERT IGNORE INTO Bodega (IdBodega, Nombre, Estado) VALUES (1, 'Principal', 1);
 
--- Provincias, cantones y distritos
 -- Provincias, cantones y distritos de Costa Rica (códigos de Hacienda)
 INSERT IGNORE INTO Provincia (IdProvincia, Nombre) VALUES
 (1,'San José'),
